@@ -11,18 +11,14 @@ using System.Xml.Serialization;
 using Telerik.WinControls;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.Primitives;
-using Telerik.WinControls.Elements;
 using Telerik.WinControls.UI.Docking;
 
 using ReaderUtils;
-using ReaderUtils.ListReaders;
 using BLSoft;
 using MySql.Data;
 using MySql.Data.MySqlClient;
 using System.Linq;
 using Chameleon.API;
-using ChameleonAPI.Messages.Internal;
-using ChameleonAPI.Messages;
 
 namespace ElectionsPlayer {
   #region Structures and Classes

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using System.Net;
 using BLSoft;
+using ReaderUtils;
 using Newtonsoft.Json.Linq;
 
 namespace ElectionsPlayer

@@ -9,6 +9,7 @@ using MySql.Data.MySqlClient;
 using System.Net;
 using System.Text.RegularExpressions;
 using BLSoft;
+using ReaderUtils;
 
 namespace ElectionsPlayer
 {
@@ -2614,6 +2615,7 @@ namespace ElectionsPlayer
             Globals.LstSponsorBoards.Clear();
             Globals.LstBugBoards.Clear();
             Globals.LstTickerBoards.Clear();
+            Globals.LstDistrictBoards.Clear();
             Globals.LstTimerBoards.Clear();
             List<Board> lstBoards = new List<Board>();
 

@@ -1,0 +1,15 @@
+// Stand-in for the Chameleon render engine's API (Chameleon.API): a scene tag's type and value.
+namespace Chameleon.API
+{
+	public enum TagType
+	{
+		Text,
+		Image
+	}
+
+	public class TagData
+	{
+		public TagType Type { get; set; }
+		public string Value { get; set; }
+	}
+}
