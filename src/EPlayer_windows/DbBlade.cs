@@ -2395,6 +2395,7 @@ namespace ElectionsPlayer
                 {
                     string strError = jResponse["error"].ToString();
                     ErrorLog.LogError($"{strAction} failed. Reason: " + strError);
+                    strErrMsg = strError;
                     jResponse = null;
                 }
             }

@@ -19,6 +19,13 @@ namespace Telerik.WinControls.UI
 			TextAlign = ContentAlignment.MiddleCenter;
 		}
 
+		/// <summary>Set through CheckState, so that CheckStateChanged is raised on every runtime.</summary>
+		public new bool Checked
+		{
+			get { return base.Checked; }
+			set { CheckState = value ? CheckState.Checked : CheckState.Unchecked; }
+		}
+
 		public bool IsChecked
 		{
 			get { return Checked; }

@@ -468,6 +468,7 @@ namespace Telerik.WinControls.UI
 	{
 		private readonly GridViewColumnCollection m_colColumns;
 		private readonly GridViewRowCollection m_colRows;
+		private bool m_bInCellValueChanged;
 
 		public RadGridView()
 		{
@@ -513,9 +514,14 @@ namespace Telerik.WinControls.UI
 					return;
 				}
 
-				DataGridViewColumn dgvCol = base.Columns.GetFirstColumn(DataGridViewElementStates.Visible);
-				if (dgvCol != null)
-					CurrentCell = value.m_dgvRow.Cells[dgvCol.Index];
+				DataGridViewColumn dgvFirstCol = null;
+				foreach (DataGridViewColumn dgvCol in base.Columns)
+				{
+					if (dgvCol.Visible && (dgvFirstCol == null || dgvCol.DisplayIndex < dgvFirstCol.DisplayIndex))
+						dgvFirstCol = dgvCol;
+				}
+				if (dgvFirstCol != null)
+					CurrentCell = value.m_dgvRow.Cells[dgvFirstCol.Index];
 			}
 		}
 
@@ -554,11 +560,29 @@ namespace Telerik.WinControls.UI
 			CellClick?.Invoke(this, makeCellEventArgs(e.RowIndex, e.ColumnIndex));
 		}
 
+		/// <summary>Commits the cell being edited; called from a CellValueChanged handler it does nothing,
+		/// as that commit is already under way (Mono's DataGridView would commit again and again).</summary>
+		public new bool EndEdit()
+		{
+			if (m_bInCellValueChanged)
+				return true;
+			return base.EndEdit();
+		}
+
 		protected override void OnCellValueChanged(DataGridViewCellEventArgs e)
 		{
-			base.OnCellValueChanged(e);
-			if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
-				CellValueChanged?.Invoke(this, makeCellEventArgs(e.RowIndex, e.ColumnIndex));
+			bool bWasIn = m_bInCellValueChanged;
+			m_bInCellValueChanged = true;
+			try
+			{
+				base.OnCellValueChanged(e);
+				if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
+					CellValueChanged?.Invoke(this, makeCellEventArgs(e.RowIndex, e.ColumnIndex));
+			}
+			finally
+			{
+				m_bInCellValueChanged = bWasIn;
+			}
 		}
 
 		protected override void OnMouseUp(MouseEventArgs e)
