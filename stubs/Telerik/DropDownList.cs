@@ -127,6 +127,7 @@ namespace Telerik.WinControls.UI
 		private readonly RadListDataItemCollection m_colItems;
 		private readonly ToolTip m_tipText = new ToolTip();
 		private bool m_bAllowShowFocusCues = true;
+		private bool m_bRestoringSel;
 
 		public RadDropDownList()
 		{
@@ -178,7 +179,33 @@ namespace Telerik.WinControls.UI
 		protected override void OnSelectedIndexChanged(EventArgs e)
 		{
 			base.OnSelectedIndexChanged(e);
-			SelectedIndexChanged?.Invoke(this, new PositionChangedEventArgs(SelectedIndex));
+			if (!m_bRestoringSel)
+				SelectedIndexChanged?.Invoke(this, new PositionChangedEventArgs(SelectedIndex));
+		}
+
+		protected override void OnDropDownClosed(EventArgs e)
+		{
+			base.OnDropDownClosed(e);
+			int nSelNdx = SelectedIndex;
+			if (nSelNdx >= 0 && IsHandleCreated)
+				BeginInvoke(new MethodInvoker(() => restoreSelection(nSelNdx)));
+		}
+
+		/// <summary>Mono's editable ComboBox drops the selection, silently, when Enter closes its list:
+		/// puts it back while the text still names the item chosen.</summary>
+		private void restoreSelection(int nSelNdx)
+		{
+			if (SelectedIndex >= 0 || nSelNdx >= m_colItems.Count || m_colItems[nSelNdx].Text != Text)
+				return;
+			m_bRestoringSel = true;
+			try
+			{
+				SelectedIndex = nSelNdx;
+			}
+			finally
+			{
+				m_bRestoringSel = false;
+			}
 		}
 
 		protected override void OnDropDown(EventArgs e)

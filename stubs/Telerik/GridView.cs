@@ -557,7 +557,17 @@ namespace Telerik.WinControls.UI
 		protected override void OnCellClick(DataGridViewCellEventArgs e)
 		{
 			base.OnCellClick(e);
-			CellClick?.Invoke(this, makeCellEventArgs(e.RowIndex, e.ColumnIndex));
+			if (e.RowIndex >= 0)
+				CellClick?.Invoke(this, makeCellEventArgs(e.RowIndex, e.ColumnIndex));
+		}
+
+		/// <summary>A click on a column header is a CellClick on the table header row
+		/// (Mono's DataGridView raises no CellClick for it).</summary>
+		protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e)
+		{
+			base.OnColumnHeaderMouseClick(e);
+			if (e.Button == MouseButtons.Left)
+				CellClick?.Invoke(this, makeCellEventArgs(-1, e.ColumnIndex));
 		}
 
 		/// <summary>Commits the cell being edited; called from a CellValueChanged handler it does nothing,
