@@ -1,8 +1,6 @@
 // Stand-in for Telerik UI for WinForms (commercial, not available here), built on System.Windows.Forms:
 // the drop-down list (a ComboBox holding RadListDataItem entries).
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Telerik.WinControls.UI.Data;
@@ -17,11 +15,6 @@ namespace Telerik.WinControls.UI
 
 	public class RadListDataItem
 	{
-		public RadListDataItem()
-		{
-			Text = "";
-		}
-
 		public RadListDataItem(string strText)
 		{
 			Text = strText ?? "";
@@ -36,7 +29,7 @@ namespace Telerik.WinControls.UI
 		}
 	}
 
-	public class RadListDataItemCollection : IEnumerable<RadListDataItem>
+	public class RadListDataItemCollection
 	{
 		private readonly ComboBox.ObjectCollection m_objItems;
 
@@ -73,17 +66,6 @@ namespace Telerik.WinControls.UI
 					return nNdx;
 			}
 			return -1;
-		}
-
-		public IEnumerator<RadListDataItem> GetEnumerator()
-		{
-			foreach (object obj in m_objItems)
-				yield return (RadListDataItem)obj;
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 	}
 

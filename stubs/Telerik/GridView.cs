@@ -89,13 +89,14 @@ namespace Telerik.WinControls.UI
 		public GridViewImageColumn()
 			: base(new DataGridViewImageColumn())
 		{
-			DataGridViewImageColumn dgvCol = (DataGridViewImageColumn)m_dgvCol;
-			dgvCol.ImageLayout = DataGridViewImageCellLayout.Zoom;
-			dgvCol.DefaultCellStyle.NullValue = null;
+			((DataGridViewImageColumn)m_dgvCol).ImageLayout = DataGridViewImageCellLayout.Zoom;
 		}
+
+		/// <summary>Shown for a cell without image (instead of the "missing image" cross).</summary>
+		internal static readonly Bitmap BlankImage = new Bitmap(1, 1);
 	}
 
-	public class GridViewColumnCollection : IEnumerable<GridViewColumn>
+	public class GridViewColumnCollection
 	{
 		private readonly RadGridView m_dgvOwner;
 
@@ -126,17 +127,6 @@ namespace Telerik.WinControls.UI
 		internal static GridViewColumn columnOf(DataGridViewColumn dgvCol)
 		{
 			return dgvCol.Tag as GridViewColumn ?? new GridViewColumn(dgvCol);
-		}
-
-		public IEnumerator<GridViewColumn> GetEnumerator()
-		{
-			foreach (DataGridViewColumn dgvCol in m_dgvOwner.BaseColumns)
-				yield return columnOf(dgvCol);
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 	}
 
@@ -277,7 +267,7 @@ namespace Telerik.WinControls.UI
 
 	public class GridViewGroupRowInfo : GridViewRowInfo
 	{
-		public GridViewGroupRowInfo(GridViewInfo viewInfo)
+		internal GridViewGroupRowInfo(GridViewInfo viewInfo)
 			: base(viewInfo)
 		{
 		}
@@ -285,7 +275,7 @@ namespace Telerik.WinControls.UI
 
 	public class GridViewTableHeaderRowInfo : GridViewRowInfo
 	{
-		public GridViewTableHeaderRowInfo(GridViewInfo viewInfo)
+		internal GridViewTableHeaderRowInfo(GridViewInfo viewInfo)
 			: base(viewInfo)
 		{
 		}
@@ -600,6 +590,16 @@ namespace Telerik.WinControls.UI
 			base.OnMouseUp(e);
 			if (MouseUp != null && IsHandleCreated)
 				BeginInvoke(new MethodInvoker(() => MouseUp?.Invoke(this, e)));
+		}
+
+		protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+		{
+			base.OnCellFormatting(e);
+			if (e.Value == null && e.ColumnIndex >= 0 && base.Columns[e.ColumnIndex] is DataGridViewImageColumn)
+			{
+				e.Value = GridViewImageColumn.BlankImage;
+				e.FormattingApplied = true;
+			}
 		}
 
 		protected override void OnCellMouseEnter(DataGridViewCellEventArgs e)

@@ -1,6 +1,5 @@
 // Stand-in for Telerik UI for WinForms (commercial, not available here), built on System.Windows.Forms:
 // the menu (a MenuStrip) and its items, the status strip and its elements.
-using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 

@@ -1,8 +1,6 @@
 // Stand-in for Telerik UI for WinForms (commercial, not available here), built on System.Windows.Forms:
 // the page view (a TabControl) and its pages.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -24,9 +22,12 @@ namespace Telerik.WinControls.UI
 					pvOwner.showPageImage(this);
 			}
 		}
+
+		/// <summary>The key of this page's image in its view's image list.</summary>
+		internal string ImageSlotKey { get; } = Guid.NewGuid().ToString("N");
 	}
 
-	public class RadPageViewPageCollection : IEnumerable<RadPageViewPage>
+	public class RadPageViewPageCollection
 	{
 		private readonly RadPageView m_pvOwner;
 
@@ -53,23 +54,10 @@ namespace Telerik.WinControls.UI
 		{
 			m_pvOwner.TabPages.Clear();
 		}
-
-		public IEnumerator<RadPageViewPage> GetEnumerator()
-		{
-			foreach (TabPage page in m_pvOwner.TabPages)
-				yield return (RadPageViewPage)page;
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
-		}
 	}
 
 	public class RadPageView : TabControl
 	{
-		private readonly Dictionary<Image, string> m_dctImageKeys = new Dictionary<Image, string>();
-
 		public RadPageView()
 		{
 			ShowToolTips = true;
@@ -100,26 +88,23 @@ namespace Telerik.WinControls.UI
 				showPageImage(page);
 		}
 
-		/// <summary>Puts the page's image into this view's image list and shows it on the page's tab.</summary>
+		/// <summary>Puts the page's image into this view's image list (one slot per page) and shows it on its tab.</summary>
 		internal void showPageImage(RadPageViewPage page)
 		{
-			if (page.Image == null)
-			{
-				page.ImageKey = "";
-				return;
-			}
-
 			if (ImageList == null)
-				ImageList = new ImageList { ColorDepth = ColorDepth.Depth32Bit, ImageSize = new Size(16, 16) };
-
-			string strKey;
-			if (!m_dctImageKeys.TryGetValue(page.Image, out strKey))
 			{
-				strKey = "img" + m_dctImageKeys.Count;
-				m_dctImageKeys.Add(page.Image, strKey);
-				ImageList.Images.Add(strKey, page.Image);
+				if (page.Image == null)
+					return;
+				ImageList = new ImageList { ColorDepth = ColorDepth.Depth32Bit, ImageSize = new Size(16, 16) };
 			}
-			page.ImageKey = strKey;
+
+			page.ImageKey = "";
+			if (ImageList.Images.ContainsKey(page.ImageSlotKey))
+				ImageList.Images.RemoveByKey(page.ImageSlotKey);
+			if (page.Image == null)
+				return;
+			ImageList.Images.Add(page.ImageSlotKey, page.Image);
+			page.ImageKey = page.ImageSlotKey;
 		}
 	}
 }

@@ -55,46 +55,22 @@ namespace Telerik.WinControls.UI
 	{
 	}
 
-	/// <summary>
-	/// A SplitContainer: the first SplitPanel added to its Controls fills Panel1, the second fills Panel2.
-	/// </summary>
 	public class RadSplitContainer : SplitContainer
 	{
-		protected override Control.ControlCollection CreateControlsInstance()
-		{
-			return new SplitPanelControlCollection(this);
-		}
-
-		private class SplitPanelControlCollection : Control.ControlCollection
-		{
-			private readonly RadSplitContainer m_splOwner;
-
-			public SplitPanelControlCollection(RadSplitContainer splOwner)
-				: base(splOwner)
-			{
-				m_splOwner = splOwner;
-			}
-
-			public override void Add(Control value)
-			{
-				SplitPanel pnl = value as SplitPanel;
-				if (pnl == null)
-				{
-					base.Add(value);
-					return;
-				}
-
-				SplitterPanel pnlHost = m_splOwner.Panel1.Controls.Count == 0 ? m_splOwner.Panel1 : m_splOwner.Panel2;
-				pnl.Dock = DockStyle.Fill;
-				pnlHost.Controls.Add(pnl);
-			}
-		}
 	}
 
-	/// <summary>A pane of a RadSplitContainer; collapsing it gives its room to the other pane.</summary>
+	/// <summary>
+	/// A pane of a RadSplitContainer: it fills the container's Panel1 or Panel2 it is put in;
+	/// collapsing it gives its room to the other pane.
+	/// </summary>
 	public class SplitPanel : Panel
 	{
 		private bool m_bCollapsed;
+
+		public SplitPanel()
+		{
+			Dock = DockStyle.Fill;
+		}
 
 		public bool Collapsed
 		{
@@ -102,14 +78,7 @@ namespace Telerik.WinControls.UI
 			set
 			{
 				m_bCollapsed = value;
-				SplitterPanel pnlHost = Parent as SplitterPanel;
-				SplitContainer splOwner = pnlHost != null ? pnlHost.Parent as SplitContainer : null;
-				if (splOwner == null)
-					Visible = !value;
-				else if (pnlHost == splOwner.Panel1)
-					splOwner.Panel1Collapsed = value;
-				else
-					splOwner.Panel2Collapsed = value;
+				applyCollapsed();
 			}
 		}
 
@@ -117,7 +86,19 @@ namespace Telerik.WinControls.UI
 		{
 			base.OnParentChanged(e);
 			if (m_bCollapsed)
-				Collapsed = true;
+				applyCollapsed();
+		}
+
+		private void applyCollapsed()
+		{
+			SplitterPanel pnlHost = Parent as SplitterPanel;
+			SplitContainer splOwner = pnlHost != null ? pnlHost.Parent as SplitContainer : null;
+			if (splOwner == null)
+				return;
+			if (pnlHost == splOwner.Panel1)
+				splOwner.Panel1Collapsed = m_bCollapsed;
+			else
+				splOwner.Panel2Collapsed = m_bCollapsed;
 		}
 	}
 }
