@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 
 using BLSoft;
-using BLSoft.DBCommon;
 using BLCg;
 
 namespace ElectionsPlayer {

@@ -156,6 +156,7 @@ namespace ElectionsPlayer {
     public static bool IsTypeArea(Board objBoard) { return objBoard != null && objBoard.type.IsType("Area"); }
     public static bool IsTypeParty(Board objBoard) { return objBoard != null && objBoard.type.IsType("Party"); }
     public static bool IsTypeCrawl(Board objBoard) { return objBoard != null && objBoard.type.IsType("Crawl"); }
+    public static bool IsTypeTimer(Board objBoard) { return objBoard != null && objBoard.type.IsType("Other") && objBoard.scene.StartsWith("Timer"); }
 
     public int ID = 0;
     public string name = string.Empty;
@@ -170,6 +171,16 @@ namespace ElectionsPlayer {
     public int defaultFb = 0;
     public int defaultLayer = 0;
     public List<BLWebTag> LstSceneTags = new List<BLWebTag>();
+
+    // Playout state: the output it plays to, and its scene data on air, in preview and as live thumbnail
+    public OutputSceneType outputType = OutputSceneType.None;
+    public bool isPreview = false;
+    public bool cueOnly = false;
+    public bool cancel = false;
+    public object Tag = null; // uint: the on-air board ID that tells its scene instances apart
+    public BLCgSceneAutoData SceneTag = null;
+    public BLCgSceneAutoData PvwSceneTag = null;
+    public BLCgSceneAutoData ThumbSceneTag = null;
   }
 
   public class ContestInfo {

@@ -1,5 +1,6 @@
-// Stand-in for the maker's BLSoft library (Utilities): where the program keeps its shared files.
+// Stand-in for the maker's BLSoft library (Utilities): where the program keeps its shared files, and opening pages.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 
@@ -14,5 +15,15 @@ namespace BLSoft
 			Directory.CreateDirectory(strPath);
 			return strPath;
 		}
+
+		/// <summary>Opens a document or web page with the program the system has for it</summary>
+		public static void StartProcess(string strTarget, bool bWait)
+		{
+			Process procStarted = Process.Start(strTarget);
+			if (bWait && procStarted != null)
+				procStarted.WaitForExit();
+		}
+		public static void StartProcessSupport() { StartProcess("https://vendor.example/support", false); }
+		public static void StartProcessContactUs() { StartProcess("https://vendor.example/contact", false); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Chameleon render engine's API (Chameleon.API): a scene tag's type and value.
+// Stand-in for the Chameleon render engine's API (Chameleon.API): a scene tag's type and value, a project's template file.
 namespace Chameleon.API
 {
 	public enum TagType
@@ -11,5 +11,9 @@ namespace Chameleon.API
 	{
 		public TagType Type { get; set; }
 		public string Value { get; set; }
+	}
+
+	public class TemplateFile
+	{
 	}
 }

@@ -88,6 +88,7 @@ namespace ElectionsPlayer
     /// <param name="lstInfos">An optional list of data objects.</param>
     public BLCgSceneParty(BLCgScene objScene, List<object> lstInfos = null) : base(objScene, lstInfos)
     {
+      m_nMaxPartyTag = GetMaxPartyTagIndex(objScene);
     }
 
     /// <summary>
@@ -169,7 +170,7 @@ namespace ElectionsPlayer
         else if (!bUsePolls && sSubClass.StartsWith("polls"))
           bUsePolls = true;
 
-        if (bUseTotal && bUseElected && bUseLeading && bUseVotes && bUsePolls)
+        if (bUseTotal && bUseElected && bUseLeading && bUseVotes && bUseVotesPct && bUsePolls)
           break;
       }
       if (objBoard.cancel)
