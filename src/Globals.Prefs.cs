@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -77,9 +78,9 @@ namespace ElectionsPlayer {
     [Preference] public static bool DDListsAllowKeyEntry = true;
     [Preference] public static bool TimersAllowDecimals = false;
     [Preference] public static bool ShowHotkeyLabels = true;
-    [Preference] public static string PlaylistTakeHotKey = "NumPad +";
-    [Preference] public static string PlaylistHideHotKey = "NumPad -";
-    [Preference] public static string PlaylistCueHotKey = "NumPad *";
+    [Preference] public static string PlaylistTakeHotKey = "Numpad+"; // [Ctrl-]Numpad+ - * / . as FormMain.getBaseHotKey reads them
+    [Preference] public static string PlaylistHideHotKey = "Numpad-";
+    [Preference] public static string PlaylistCueHotKey = "Numpad*";
 
     // IP commands
     [Preference] public static bool EnableIPCmds = false;
@@ -196,7 +197,7 @@ namespace ElectionsPlayer {
     [Preference] public static bool TabTckNewsVisible = true;
     [Preference] public static bool TabTckUtlPartyVisible = true;
     [Preference] public static bool TabTckSponsorVisible = true;
-    [Preference] public static bool TabTckWidgetVisible = true;
+    [Preference] public static bool TabTckWidgetVisible = false; // the Widget group has nothing to play
     [Preference] public static bool TabTckTimerVisible = true;
     [Preference] public static string TckBugGrpLabel = "Bug";
     [Preference] public static string TckBackgroundGrpLabel = "Background";
@@ -208,16 +209,16 @@ namespace ElectionsPlayer {
     [Preference] public static string TckSponsorGrpLabel = "Sponsor";
     [Preference] public static string TckWidgetGrpLabel = "Widget";
     [Preference] public static string TckTimerGrpLabel = "Timer";
-    [Preference] public static int GrpPosTckBug = 0;
-    [Preference] public static int GrpPosTckBackground = 1;
-    [Preference] public static int GrpPosTckTtlParty = 2;
-    [Preference] public static int GrpPosTckRdgResults = 3;
-    [Preference] public static int GrpPosTckBrkNews = 4;
-    [Preference] public static int GrpPosTckNews = 5;
-    [Preference] public static int GrpPosTckUtlParty = 6;
-    [Preference] public static int GrpPosTckSponsor = 7;
-    [Preference] public static int GrpPosTckWidget = 8;
-    [Preference] public static int GrpPosTckTimer = 9;
+    [Preference] public static int GrpPosTckBug = 1; // positions 1-10 down the Tickers tab, as setupAllTabs places them
+    [Preference] public static int GrpPosTckBackground = 2;
+    [Preference] public static int GrpPosTckTtlParty = 3;
+    [Preference] public static int GrpPosTckRdgResults = 4;
+    [Preference] public static int GrpPosTckBrkNews = 5;
+    [Preference] public static int GrpPosTckNews = 6;
+    [Preference] public static int GrpPosTckUtlParty = 7;
+    [Preference] public static int GrpPosTckSponsor = 8;
+    [Preference] public static int GrpPosTckWidget = 9;
+    [Preference] public static int GrpPosTckTimer = 10;
     [Preference] public static bool GrpSelTckBug = false;
     [Preference] public static bool GrpSelTckBkg = false;
     [Preference] public static bool GrpSelTckTtlParty = false;
@@ -228,6 +229,11 @@ namespace ElectionsPlayer {
     [Preference] public static bool GrpSelTckSponsor = false;
     [Preference] public static bool GrpSelTckWidget = false;
     [Preference] public static bool GrpSelTckTimer = false;
+    [Preference] public static TimerInfo TckTimerInfo = new TimerInfo(TimerType.ClockTime);
+    #endregion
+
+    #region News sources
+    public static List<NewsSourceInfo> LstNewsSources = new List<NewsSourceInfo>();
     #endregion
 
     #region Settings file
@@ -236,19 +242,25 @@ namespace ElectionsPlayer {
 
     public static bool SettingsFileExists() { return File.Exists(SettingsFile); }
 
-    /// <summary>Reads every preference from the settings file; those it does not hold keep their value</summary>
+    /// <summary>Reads every preference from the settings file; those it does not hold, or holds spoilt, keep their value</summary>
     public static void ReadPreferences() {
       if (!SettingsFileExists())
         return;
+      XElement xRoot;
       try {
-        XElement xRoot = XDocument.Load(SettingsFile).Root;
-        foreach (FieldInfo fiPref in preferenceFields()) {
-          XElement xPref = xRoot.Element(fiPref.Name);
-          if (xPref != null)
-            fiPref.SetValue(null, prefFromString(fiPref.FieldType, xPref.Value));
-        }
+        xRoot = XDocument.Load(SettingsFile).Root;
       } catch (Exception exc) {
         ErrorLog.LogError("Globals::ReadPreferences() failed. Reason: " + exc.Message);
+        return;
+      }
+      foreach (FieldInfo fiPref in preferenceFields()) {
+        XElement xPref = xRoot.Element(fiPref.Name);
+        try {
+          if (xPref != null)
+            fiPref.SetValue(null, prefFromString(fiPref.FieldType, xPref.Value));
+        } catch (Exception exc) {
+          ErrorLog.LogError("Globals::ReadPreferences(): '" + fiPref.Name + "' not read. Reason: " + exc.Message);
+        }
       }
     }
 
@@ -264,15 +276,47 @@ namespace ElectionsPlayer {
     public static void WriteSceneSelectionPreferences() { WritePreferences(); }
     public static void WriteTckGroupSelectionPreferences() { WritePreferences(); }
 
+    /// <summary>The news sources kept in the given file; none when it is missing or unreadable</summary>
+    public static List<NewsSourceInfo> LoadNewsSourceList(string strFile) {
+      List<NewsSourceInfo> lstSources = new List<NewsSourceInfo>();
+      if (!File.Exists(strFile))
+        return lstSources;
+      try {
+        foreach (XElement xSrc in XDocument.Load(strFile).Root.Elements("Source"))
+          lstSources.Add(new NewsSourceInfo {
+            URL = xSrc.Value,
+            Enabled = (bool?)xSrc.Attribute("Enabled") ?? false,
+            Type = (NewsRssContentType)Enum.Parse(typeof(NewsRssContentType), (string)xSrc.Attribute("Type") ?? "Story"),
+            IsBreakingNews = (bool?)xSrc.Attribute("BreakingNews") ?? false
+          });
+      } catch (Exception exc) {
+        ErrorLog.LogError("Globals::LoadNewsSourceList('" + strFile + "') failed. Reason: " + exc.Message);
+      }
+      return lstSources;
+    }
+
+    public static void SaveNewsSourceList(string strFile, List<NewsSourceInfo> lstSources) {
+      try {
+        Directory.CreateDirectory(Path.GetDirectoryName(strFile));
+        new XDocument(new XElement("NewsSources", (lstSources ?? new List<NewsSourceInfo>()).Select(src => new XElement("Source",
+          new XAttribute("Enabled", src.Enabled), new XAttribute("Type", src.Type), new XAttribute("BreakingNews", src.IsBreakingNews),
+          src.URL)))).Save(strFile);
+      } catch (Exception exc) {
+        ErrorLog.LogError("Globals::SaveNewsSourceList('" + strFile + "') failed. Reason: " + exc.Message);
+      }
+    }
+
     private static FieldInfo[] preferenceFields() {
       return typeof(Globals).GetFields(BindingFlags.Public | BindingFlags.Static).Where(fi => fi.IsDefined(typeof(PreferenceAttribute), false)).ToArray();
     }
-    // A sort type is kept by its name, an event by its ID
+    // A sort type is kept by its name, an event by its ID, a timer by its settings
     private static string prefToString(object objValue) {
       if (objValue is ResultsSortTypeInfo)
         return ((ResultsSortTypeInfo)objValue).Name;
       if (objValue is EventInfo)
         return ((EventInfo)objValue).ID.ToString();
+      if (objValue is TimerInfo)
+        return ((TimerInfo)objValue).ToSetting();
       return Convert.ToString(objValue, System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty;
     }
     private static object prefFromString(Type type, string strValue) {
@@ -280,6 +324,8 @@ namespace ElectionsPlayer {
         return strValue.Length > 0 ? new ResultsSortTypeInfo { Name = strValue } : null;
       if (type == typeof(EventInfo))
         return strValue.Length > 0 ? new EventInfo { ID = int.Parse(strValue) } : null;
+      if (type == typeof(TimerInfo))
+        return TimerInfo.FromSetting(strValue);
       if (type.IsEnum)
         return Enum.Parse(type, strValue);
       return Convert.ChangeType(strValue, type, System.Globalization.CultureInfo.InvariantCulture);
