@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 
 namespace ElectionsPlayer {
@@ -109,11 +110,15 @@ namespace ElectionsPlayer {
     public SceneType(string strType) { TypeString = strType ?? string.Empty; }
 
     public bool IsType(string strType) { return TypeString.Equals(strType, StringComparison.OrdinalIgnoreCase); }
+    public bool IsTypeNone { get { return IsType("None"); } }
 
     public string TypeString = "None";
   }
 
   public class Caption {
+    public Caption() { }
+    public Caption(string strLabel, string strText) { Label = strLabel; Text = strText; }
+
     public int ID = 0;
     public int Number = 0;
     public string Label = string.Empty;
@@ -171,12 +176,17 @@ namespace ElectionsPlayer {
     public int defaultFb = 0;
     public int defaultLayer = 0;
     public List<BLWebTag> LstSceneTags = new List<BLWebTag>();
+    public Image thumbImage = null; // live thumbnail
+    public ResultsSortTypeInfo resultsSortType = null;
 
     // Playout state: the output it plays to, and its scene data on air, in preview and as live thumbnail
     public OutputSceneType outputType = OutputSceneType.None;
     public bool isPreview = false;
     public bool cueOnly = false;
     public bool cancel = false;
+    public bool cueing = false;
+    public bool cued = false;
+    public bool onair = false;
     public object Tag = null; // uint: the on-air board ID that tells its scene instances apart
     public BLCgSceneAutoData SceneTag = null;
     public BLCgSceneAutoData PvwSceneTag = null;
@@ -198,16 +208,27 @@ namespace ElectionsPlayer {
 
     public void FillDisplayName(bool bShowDistrictNum) {
       FillData();
-      DisplayName = MakeDisplayName(this, bShowDistrictNum);
+      DisplayName = MakeDisplayName(this, false, true, bShowDistrictNum);
     }
 
-    public static string MakeDisplayName(ContestInfo objContest, bool bShowDistrictNum = true) {
+    /// <summary>"[Event: ][Office - ]District", the district's number first when the preferences say so</summary>
+    public static string MakeDisplayName(ContestInfo objContest, bool bShowEvent, bool bShowOffice, bool bShowDistrictNum) {
       if (objContest == null)
         return string.Empty;
-      string strDistrict = District.MakeDisplayName(objContest.District, bShowDistrictNum);
-      if (string.IsNullOrEmpty(strDistrict))
-        strDistrict = "Contest " + objContest.ID;
-      return (objContest.Office != null) ? objContest.Office.name + " - " + strDistrict : strDistrict;
+      string strName = District.MakeDisplayName(objContest.District, bShowDistrictNum && !Globals.ContestNamesIDFirst);
+      if (string.IsNullOrEmpty(strName))
+        strName = "Contest " + objContest.ID;
+      else if (Globals.ContestNamesIDFirst && !string.IsNullOrEmpty(objContest.District.DistrictNum))
+        strName = "[" + objContest.District.DistrictNum + "] " + strName;
+      if (bShowOffice && objContest.Office != null)
+        strName = objContest.Office.name + " - " + strName;
+      if (bShowEvent && objContest.Event != null)
+        strName = objContest.Event.nameShort + ": " + strName;
+      return strName;
+    }
+    /// <summary>Name in a contest list: with event and office when the list is not of one event</summary>
+    public static string MakeComboBoxDisplayName(ContestInfo objContest, bool bShowEventOffice, bool bShowDistrictNum) {
+      return MakeDisplayName(objContest, bShowEventOffice, bShowEventOffice, bShowDistrictNum);
     }
 
     public int ID = 0;
@@ -225,6 +246,7 @@ namespace ElectionsPlayer {
     public double votePreviousPct = 0;
     public uint eligibleVotes = 0;
     public bool isSummary = false;
+    public int maxChoiceCount = 0; // of the playlist item showing it
     public string DisplayName = string.Empty;
     public EventInfo Event = null;
     public Office Office = null;
@@ -239,6 +261,9 @@ namespace ElectionsPlayer {
   }
 
   public class ContestPlaylist {
+    public ContestPlaylist() { }
+    public ContestPlaylist(int nID, string strName) { ID = (uint)nID; name = strName; }
+
     public uint ID = 0;
     public string name = string.Empty;
     public int dynamicPlaylistId = 0;
@@ -261,6 +286,46 @@ namespace ElectionsPlayer {
   }
 
   public class PlaylistItem {
+    public PlaylistItem() { }
+    /// <summary>Copy to play out: its own scene board, so the output's state stays with it</summary>
+    public PlaylistItem(PlaylistItem objItem) {
+      ID = objItem.ID;
+      playListID = objItem.playListID;
+      order = objItem.order;
+      scene = objItem.scene != null ? new Board(objItem.scene) : null;
+      backgroundScene = objItem.backgroundScene;
+      tabScene = objItem.tabScene;
+      eventID = objItem.eventID;
+      contestID = objItem.contestID;
+      contestListID = objItem.contestListID;
+      output = objItem.output;
+      captionCount = objItem.captionCount;
+      choiceCount = objItem.choiceCount;
+      maxChoiceCount = objItem.maxChoiceCount;
+      candPageShowType = objItem.candPageShowType;
+      resultsSortType = objItem.resultsSortType;
+      contest = objItem.contest;
+      contestPlaylist = objItem.contestPlaylist;
+      captions = new List<string>(objItem.captions);
+      choices = new List<Candidate>(objItem.choices);
+      parties = objItem.parties;
+      sceneNdx = objItem.sceneNdx;
+      choiceIndex = objItem.choiceIndex;
+    }
+
+    public string DisplayName {
+      get { return string.Format("{0}: {1}{2}", ID, scene != null ? scene.name : "<no scene>", contest != null ? " - " + contest.DisplayName : ""); }
+    }
+
+    /// <summary>Whether the other item shows the same: scenes, event, contest, lists, captions and choices</summary>
+    public bool IsSameAs(PlaylistItem objItem) {
+      return objItem != null && ID == objItem.ID && (scene != null ? scene.ID : 0) == (objItem.scene != null ? objItem.scene.ID : 0) &&
+        (backgroundScene != null ? backgroundScene.ID : 0) == (objItem.backgroundScene != null ? objItem.backgroundScene.ID : 0) &&
+        eventID == objItem.eventID && contestID == objItem.contestID && contestListID == objItem.contestListID &&
+        output == objItem.output && maxChoiceCount == objItem.maxChoiceCount && resultsSortType == objItem.resultsSortType &&
+        captions.SequenceEqual(objItem.captions) && choices.Select(c => c.choiceID).SequenceEqual(objItem.choices.Select(c => c.choiceID));
+    }
+
     public int ID = 0;
     public int playListID = 0;
     public int order = 0;
@@ -279,6 +344,18 @@ namespace ElectionsPlayer {
     public ContestPlaylist contestPlaylist = null;
     public List<string> captions = new List<string>();
     public List<Candidate> choices = new List<Candidate>();
+    public List<Party> parties = null;
+    public Board tabScene = null; // foreground of the tab the item plays on
+    public int sceneNdx = -1; // its row in the rundown
+    public int choiceIndex = 0; // first choice of the page shown
+  }
+
+  /// <summary>A rundown row: the playlist item, its status and the copy cued to play</summary>
+  public class PlaylistItemGroup {
+    public PlaylistItemGroup(PlaylistItem objItem) { SourceItem = objItem; }
+    public PlaylistItem SourceItem;
+    public PlaylistItem CueOnlyItem = null;
+    public PlayStatus Status = PlayStatus.None;
   }
   #endregion
 }

@@ -6,33 +6,16 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Windows.Forms;
 using BLSoft;
-using BLSoft.AlertMonitor;
 using ElectionsPlayer.Properties;
-using BLSoft.DataUtils20;
-using BLWeb.WebGlobals;
-using BLSoft.XpressionCommunication;
-using BLWeb.AcquireData;
-using BLWeb.DownloadData;
-using BLWeb.ShowData;
-using BLWeb.UpdateData;
-using PixelLab.Common;
 using Telerik.WinControls;
-using Telerik.WinControls.Data;
-using Telerik.WinControls.Layouts;
 using Telerik.WinControls.Primitives;
-using Telerik.WinControls.Themes;
 using Telerik.WinControls.UI;
-using WindowsFormsHost = System.Windows.Forms.Integration.WindowsFormsHost;
-using WPFSupportingClasses;
-using static BLSoft.Data;
 using MessageBox = Telerik.WinControls.RadMessageBox;
 using Timer = System.Windows.Forms.Timer;
 using System.Web;
 using System.Security.Cryptography;
 using Chameleon.API;
 using System.Security.Cryptography.X509Certificates;
-using System.ServiceModel;
-using System.ServiceModel.Channels;
 using static ElectionsPlayer.Globals;
 
 namespace ElectionsPlayer
@@ -128,7 +111,6 @@ namespace ElectionsPlayer
         private int m_nTckBrkNewsNdx = -1;
         private List<TickerItem> m_lstTckNewsInfo = new List<TickerItem>();
         private int m_nTckNewsNdx = -1;
-        private TimeSpan m_tsTckTimerDiff = TimeSpan.Zero;
         private DateTime m_dtTckTimerShown = DateTime.MinValue;
         private DateTime m_dtCurTime = DateTime.Now;
 

@@ -2,9 +2,7 @@ using Newtonsoft.Json;
 using Telerik.WinControls.UI;
 using SocketMessaging;
 using BLSoft;
-using BLSoft.REST.Client;
 
-using BLSoft.REST.Client.API;
 
 
 using System;
@@ -16,42 +14,25 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
-using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using ElectionsPlayer;
 using Form = System.Windows.Forms.Form;
-using Message = SocketMessaging.Message;
 using DataTable = System.Data.DataTable;
 using Telerik.WinControls;
 using Telerik.WinControls.Primitives;
-using Telerik.WinControls.Styles;
 
 
 namespace ElectionsPlayer
 {
 public partial class FormMain : RadForm
 {
-	bool[] m_abPlsUpdate;
 
-	int[] m_anPlsRowHeights;
-	bool[] m_abPlsRowHeightChanged;
 
-	int[] m_anPlsExtraTopRows;
-	RadGridView[] m_adgvPlsItems;
-	PictureBox[] m_apbxPlsImg;
-	Playlist[] m_aobjPlsCur;
 
-	RadTextBox[] m_atbxPlsEvent;
-	RadDropDownList[] m_acboPlsListID;
-	RadDropDownList[] m_acboPlsBin;
 
-	System.Windows.Forms.Timer[] m_atmrPlsUpdGrid;
-	Playlist[] m_aobjPlsUpdGridPlaylist;
-	List<PlaylistItem>[] m_alstPlsUpdGridPlaylistItem;
 
-	object m_objThumbnailLock = new object();
 
 
 	private void savePlsGridRowHeightPref(int nPlsTabNdx, string strSize)

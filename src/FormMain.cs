@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using ReaderUtils;
+using BLSoft;
 
 namespace ElectionsPlayer
 {

@@ -117,7 +117,7 @@ namespace ElectionsPlayer
             this.BtnTckBkgShow.Enabled = false;
             this.BtnTckBkgShow.Refresh();       // required apparently
 
-            showTckBkg();
+            showTckBkg(false);
 
             this.BtnTckBkgShow.Enabled = true;
         }
@@ -129,7 +129,7 @@ namespace ElectionsPlayer
             this.BtnTckBkgClear.Enabled = false;
             this.BtnTckBkgClear.Refresh();      // required apparently
 
-            hideTckBkg();
+            hideTckBkg(false);
 
             this.BtnTckBkgClear.Enabled = true;
         }
@@ -311,7 +311,7 @@ namespace ElectionsPlayer
             this.BtnTckUtlPartyShow.Enabled = false;
             this.BtnTckUtlPartyShow.Refresh();      // required apparently
 
-            showTckUtlPartyAsync();
+            showTckUtlPartyAsync(false);
 
             this.BtnTckUtlPartyShow.Enabled = true;
 
@@ -323,7 +323,7 @@ namespace ElectionsPlayer
             this.BtnTckUtlPartyClear.Enabled = false;
             this.BtnTckUtlPartyClear.Refresh();     // required apparently
 
-            hideTckUtlParty();
+            hideTckUtlParty(false);
 
             this.BtnTckUtlPartyClear.Enabled = true;
         }
@@ -378,7 +378,7 @@ namespace ElectionsPlayer
 
                     if (tpi.scene.cancel == false)
                     {
-                        showTckUtlPartyAsync();
+                        showTckUtlPartyAsync(false);
                     }
                 }
         }
@@ -552,7 +552,7 @@ namespace ElectionsPlayer
             this.BtnTckTtlPartyShow.Enabled = false;
             this.BtnTckTtlPartyShow.Refresh();      // required apparently
 
-            showTckTtlPartyAsync();
+            showTckTtlPartyAsync(false);
 
             this.BtnTckTtlPartyShow.Enabled = true;
 
@@ -565,7 +565,7 @@ namespace ElectionsPlayer
             this.BtnTckTtlPartyClear.Enabled = false;
             this.BtnTckTtlPartyClear.Refresh();     // required apparently
 
-            hideTckTtlParty();
+            hideTckTtlParty(false);
 
             this.BtnTckTtlPartyClear.Enabled = true;
         }
@@ -621,7 +621,7 @@ namespace ElectionsPlayer
 
                 if (tpi.scene.cancel == false)
                 {
-                    showTckTtlPartyAsync();
+                    showTckTtlPartyAsync(false);
                 }
             }
         }
@@ -695,7 +695,7 @@ namespace ElectionsPlayer
 
                 if (tpi.scene.cancel == false)
                 {
-                    showTckBrkNewsAsync();
+                    showTckBrkNewsAsync(false);
                 }
             }
         }
@@ -706,7 +706,7 @@ namespace ElectionsPlayer
             this.BtnTckBrkNewsShow.Enabled = false;
             this.BtnTckBrkNewsShow.Refresh();       // required apparently
 
-            showTckBrkNewsAsync();
+            showTckBrkNewsAsync(false);
 
             this.BtnTckBrkNewsShow.Enabled = true;
 
@@ -719,7 +719,7 @@ namespace ElectionsPlayer
             this.BtnTckBrkNewsClear.Enabled = false;
             this.BtnTckBrkNewsClear.Refresh();      // required apparently
 
-            hideTckBrkNews();
+            hideTckBrkNews(false);
 
             this.BtnTckBrkNewsClear.Enabled = true;
         }
@@ -727,7 +727,7 @@ namespace ElectionsPlayer
         private void BtnTckBrkNewsRefresh_Click(object sender, EventArgs e)
         {
             // Sync ticker UI with BrkNews data, update the TckBrkNews object
-            clearTckBrkNewsData();
+            clearTckBrkNewsData(false);
 
         }
 
@@ -807,7 +807,7 @@ namespace ElectionsPlayer
 
                 if (tpi.scene.cancel == false)
                 {
-                    showTckNewsAsync();
+                    showTckNewsAsync(false);
                 }
             }
         }
@@ -818,7 +818,7 @@ namespace ElectionsPlayer
             this.BtnTckNewsShow.Enabled = false;
             this.BtnTckNewsShow.Refresh();      // required apparently
 
-            showTckNewsAsync();
+            showTckNewsAsync(false);
 
             this.BtnTckNewsShow.Enabled = true;
         }
@@ -830,7 +830,7 @@ namespace ElectionsPlayer
             this.BtnTckNewsClear.Enabled = false;
             this.BtnTckNewsClear.Refresh();     // required apparently
 
-            hideTckNews();
+            hideTckNews(false);
 
             this.BtnTckNewsClear.Enabled = true;
         }
@@ -838,7 +838,7 @@ namespace ElectionsPlayer
         private void BtnTckNewsRefresh_Click(object sender, EventArgs e)
         {
             // Sync ticker UI with News data, update the TckNews object
-            clearTckNewsData();
+            clearTckNewsData(false);
 
         }
 
@@ -964,7 +964,7 @@ namespace ElectionsPlayer
             this.BtnTckRdgResultsShow.Enabled = false;
             this.BtnTckRdgResultsShow.Refresh();        // required apparently
 
-            showTckRdgResultsAsync();
+            showTckRdgResultsAsync(false);
 
             this.BtnTckRdgResultsShow.Enabled = true;
         }
@@ -975,7 +975,7 @@ namespace ElectionsPlayer
             this.BtnTckRdgResultsClear.Enabled = false;
             this.BtnTckRdgResultsClear.Refresh();       // required apparently
 
-            hideTckRdgResults();
+            hideTckRdgResults(false);
 
             this.BtnTckRdgResultsClear.Enabled = true;
         }

@@ -1,7 +1,4 @@
 using System.Windows.Forms;
-using BLSoft.BugLogSupport;
-using BLSoft.CGAccessSupport;
-using BLSoft.XMLSupport;
 using ElectionsPlayer.Properties;
 using Telerik.WinControls;
 using Telerik.WinControls.UI;

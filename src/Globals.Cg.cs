@@ -2,11 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 
 namespace ElectionsPlayer {
-  /// <summary>The main form (FormMain) as the CG managers use it: it refreshes a board's scene data for a playout</summary>
-  public interface IFormMain {
-    void RefreshBoardSceneData(Board objBoard, OutputSceneType eScnType, PlayoutType ePlayoutType);
-  }
-
   public static partial class Globals {
     #region Preferences
     // Scene data: number formats, percentages, parties grouped as "Other"
@@ -38,7 +33,7 @@ namespace ElectionsPlayer {
     public static List<string> LstProjects = new List<string>();
     public static Dictionary<string, CgTagInfo> DctTagInfo = new Dictionary<string, CgTagInfo>();
     public static Dictionary<string, int> DctPartyMaxTagNdxs = new Dictionary<string, int>();
-    public static IFormMain formMain = null;
+    public static FormMain formMain = null; // refreshes a board's scene data for the CG managers
     #endregion
 
     #region CG helpers

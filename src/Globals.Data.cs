@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using Telerik.WinControls.UI;
 
 namespace ElectionsPlayer {
   public static partial class Globals {
@@ -10,9 +15,30 @@ namespace ElectionsPlayer {
     public static DbInstMgr DbInstMgr = null;
 
     public static HubInfo HubSelected = null;
-    public static string HubSelectedName = string.Empty;
-    public static string CurrentDate = string.Empty; // yyyy-MM-dd of the events shown, "" for all
-    public static EventInfo CurrentEvent = null;
+    [Preference] public static string HubSelectedName = string.Empty;
+    [Preference] public static string CurrentDate = string.Empty; // yyyy-MM-dd of the events shown, "" for all
+    [Preference] public static EventInfo CurrentEvent = null;
+    public static string FlowVersionCurrent = string.Empty; // as Flow reports it; empty to read it from the database
+    public static string FlowTheme = string.Empty;
+    public const string Flow_Version = "7.0"; // oldest Flow this player works with
+    public const string Flow_Db_Version = "7.0"; // oldest Flow database schema
+    #endregion
+
+    #region Output state
+    public static List<WebCG> LstCGMgrs = new List<WebCG>(); // one per output (Output1-5), null where not used
+    public static WebCG CGMgr = null;
+    public static XPrCmdEngine XPrCmdEng = new XPrCmdEngine(); // showing and hiding on the outputs
+    public static XPrCmdEngine XPr2CmdEng = new XPrCmdEngine(); // live thumbnails
+    public static XPrCmdEngine XPr3CmdEng = new XPrCmdEngine(); // cueing: filling scene data before a take
+    public static bool EnablePreview = false;
+    public const int RdnGridImplLayoutVersion = 1; // rundown grid layout files of another version are not loaded
+    public static Keys PlaylistTakeBaseHotKey = Keys.None;
+    public static Keys PlaylistHideBaseHotKey = Keys.None;
+    public static Keys PlaylistCueBaseHotKey = Keys.None;
+    public static bool PlaylistTakeKeyUseControl = false;
+    public static bool PlaylistHideKeyUseControl = false;
+    public static bool PlaylistCueKeyUseControl = false;
+    private static Dictionary<OutputSceneType, NewsUsageInfo> ms_dctNewsUsage = new Dictionary<OutputSceneType, NewsUsageInfo>();
     #endregion
 
     #region Lists
@@ -75,12 +101,73 @@ namespace ElectionsPlayer {
       return eShowType == CandPageShowType.Board ? 0 : nMaxChoiceCount;
     }
 
+    public static bool IsSceneFmtXPression { get { return SceneFormat.Equals("XPression", StringComparison.OrdinalIgnoreCase); } }
+    public static bool IsFlowVersionValid(string strVersion, string strRequired) {
+      Version verFlow;
+      return Version.TryParse(strVersion, out verFlow) && verFlow >= Version.Parse(strRequired);
+    }
+
+    public static OutputSceneType GetPlsSceneType(int nPlsTabNdx) { return OutputSceneType.Rundown1 + nPlsTabNdx; }
+    public static int GetPlsTabNdxFromSceneType(OutputSceneType eScnType) {
+      return (eScnType >= OutputSceneType.Rundown1 && eScnType <= OutputSceneType.Rundown4) ? eScnType - OutputSceneType.Rundown1 : -1;
+    }
+    public static void GetPlsOnTakeVars(int nPlsTabNdx, ref bool bOnTake) { GetOnTakeVars(GetPlsSceneType(nPlsTabNdx), ref bOnTake); }
+    public static bool IsPlsTabVisible(int nPlsTabNdx) { return new[] { TabRdn1Visible, TabRdn2Visible, TabRdn3Visible, TabRdn4Visible }[nPlsTabNdx]; }
+    public static string MakePlsLiveThumbnailFile(int nPlsTabNdx, PlaylistItem objItem) {
+      return Path.Combine(LiveThumbFolder, string.Format("Rundown{0}_{1}.jpg", nPlsTabNdx + 1, objItem.ID));
+    }
+
+    public static string GetDisplayBoardName(Board objBoard) { return objBoard.name; }
+    public static string GetProjectNameFromBoardName(string strName) { return GetProjectAndSceneNames(strName)[0]; }
+    public static string GetEnumDescription(Enum eValue) {
+      DescriptionAttribute attrDesc = (DescriptionAttribute)Attribute.GetCustomAttribute(eValue.GetType().GetField(eValue.ToString()), typeof(DescriptionAttribute));
+      return attrDesc != null ? attrDesc.Description : eValue.ToString();
+    }
+
+    /// <summary>Fills a combo with the sort types for parties or contests and selects the given one (else results)</summary>
+    public static void FillResultSortTypeCombo(RadDropDownList cboSortTypes, ResultsSortTypeInfo objSelected, bool bForParty) {
+      cboSortTypes.Items.Clear();
+      foreach (ResultsSortTypeInfo objType in LstResultsSortTypes.Where(t => bForParty ? t.ForParty : t.ForContest)) {
+        cboSortTypes.Items.Add(new RadListDataItem(objType.DisplayName) { Tag = objType });
+        if ((objSelected ?? ResultsSortTypeInfo.ResultsDesc) != null && objType.IsType((objSelected ?? ResultsSortTypeInfo.ResultsDesc).Name))
+          cboSortTypes.SelectedIndex = cboSortTypes.Items.Count - 1;
+      }
+    }
+
+    /// <summary>The enabled news sources of the news or the breaking news ticker</summary>
+    public static List<NewsSourceInfo> GetNewsSourceListForOutType(OutputSceneType eOutType) {
+      return LstNewsSources.Where(src => src.Enabled && src.IsBreakingNews == (eOutType == OutputSceneType.TckBrkNews)).ToList();
+    }
+    public static NewsUsageInfo GetNewsUsageInfoForOutType(OutputSceneType eOutType) {
+      lock (ms_dctNewsUsage) {
+        if (!ms_dctNewsUsage.ContainsKey(eOutType))
+          ms_dctNewsUsage[eOutType] = new NewsUsageInfo();
+        return ms_dctNewsUsage[eOutType];
+      }
+    }
+
     public static string GetFlowUrl(string strUrl) {
       if (string.IsNullOrEmpty(strUrl))
         strUrl = FlowURL;
       if (!strUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase))
         strUrl = "http://" + strUrl;
       return strUrl.EndsWith("/") ? strUrl : strUrl + "/";
+    }
+    #endregion
+
+    #region Files and images
+    public static string AppendPathSepChar(string strPath) {
+      return strPath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? strPath : strPath + Path.DirectorySeparatorChar;
+    }
+    /// <summary>Image read from a file, which stays free to be written again</summary>
+    public static Image ImageFromFile(string strFile) { return Image.FromStream(new MemoryStream(File.ReadAllBytes(strFile))); }
+    /// <summary>Image of the given height and width; a 0 keeps the aspect ratio</summary>
+    public static Image ResizeImage(Image imgSource, int nHeight, int nWidth) {
+      if (nWidth <= 0)
+        nWidth = Math.Max(1, imgSource.Width * nHeight / Math.Max(1, imgSource.Height));
+      if (nHeight <= 0)
+        nHeight = Math.Max(1, imgSource.Height * nWidth / Math.Max(1, imgSource.Width));
+      return new Bitmap(imgSource, nWidth, nHeight);
     }
     #endregion
 

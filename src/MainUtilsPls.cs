@@ -291,7 +291,7 @@ namespace ElectionsPlayer
             }
             Globals.DbInstMgr.FreeDbInst(dbInst);
 
-            BLWebSceneCandidate objCandBaseTags = (BLWebSceneCandidate)objBaseTags;
+            BLCgSceneCandidate objCandBaseTags = (BLCgSceneCandidate)objBaseTags;
             objCandBaseTags.UpdateSceneData(lstAllCandidates, lstCaptions);
         }
 
@@ -337,7 +337,7 @@ namespace ElectionsPlayer
             objPlayoutInfo.Updated = true;
             objPlayoutInfo.HasDBData = true;
 
-            BLWebSceneDistrict objDistBaseTags = (BLWebSceneDistrict)objBaseTags;
+            BLCgSceneDistrict objDistBaseTags = (BLCgSceneDistrict)objBaseTags;
             objDistBaseTags.UpdateSceneData(objPlayoutInfo, lstCaptions);
         }
 
@@ -404,7 +404,7 @@ namespace ElectionsPlayer
             objPlayoutInfo.Board = objBoard;
             objPlayoutInfo.ResSortType = objBoard.resultsSortType;
 
-            BLWebSceneParty objPartyBaseTags = (BLWebSceneParty)objBaseTags;
+            BLCgSceneParty objPartyBaseTags = (BLCgSceneParty)objBaseTags;
             objPlayoutInfo.MaxChoiceCount = Globals.GetMaxChoiceCount(objItem.candPageShowType, objItem.maxChoiceCount);
             objPlayoutInfo.MaxPartyTags = objPartyBaseTags.MaxPartyTagIndex + 1;
             objPlayoutInfo.HasDBData = true;

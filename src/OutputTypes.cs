@@ -9,3 +9,15 @@ namespace ElectionsPlayer {
     Output5
   }
 }
+
+namespace ElectionsPlayer {
+  /// <summary>Where an item is in its way to air (grid status, tab LEDs)</summary>
+  public enum PlayStatus {
+    None,
+    Cueing,
+    Cued,
+    OnAir,
+    CueingAndOnAir,
+    CuedAndOnAir
+  }
+}

@@ -11,7 +11,6 @@ using MySql.Data.MySqlClient;
 using Telerik.WinControls;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.UI.Docking;
-using Telerik.WinControls.Data;
 
 using BLSoft;
 using ReaderUtils;

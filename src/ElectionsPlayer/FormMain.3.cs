@@ -11,12 +11,6 @@ using Timer = System.Windows.Forms.Timer;
 using Telerik.WinControls;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.Primitives;
-using Telerik.WinControls.Data;
-using Telerik.WinControls.Design;
-using Telerik.WinControls.UI.Export;
-using Telerik.WinControls.Layouts;
-using Telerik.WinControls.RenderingSurfaces;
-using Telerik.WinControls.Enumerations;
 using Newtonsoft.Json;
 
 using MySql.Data;
@@ -34,39 +28,14 @@ namespace ElectionsPlayer
     /// </summary>
     public partial class FormMain : RadForm
     {
-        private bool m_bInitCGMgrDone = false;
-        private bool m_bInitCGScenesDone = false;
-        private bool m_bXprWorkerStopped = false;
 
-        private PlayoutInfo m_objScnPlayInfo = null;
 
-        private RadButton BtnScnPreview;
-        private RadButton BtnBkgPreview;
-        private RadDropDownList CboScnEvent;
-        private Timer TmrScnAllContest;
 
-        private RadButton BtnClearOutput;
 
-        private RadButton BtnTckSponsorClear;
-        private RadButton BtnTckBugClear;
-        private RadButton BtnTckRdgResultsClear;
-        private RadButton BtnTckNewsClear;
-        private RadButton BtnTckBrkNewsClear;
-        private RadButton BtnTckTtlPartyClear;
-        private RadButton BtnTckBkgClear;
-        private RadButton BtnTckPreview;
-        private RadButton BtnTckUtlPartyClear;
 
-        private Timer TmrTckRdgResultsTimer;
-        private Timer TmrTckTtlPartyTimer;
 
-        private RadButton BtnTckTimerClear;
 
-        private RadButton[] m_abtnPlsHide;
-        private RadButton[] m_abtnPlsPreview;
 
-        private Timer[] m_atmrPlsTimer;
-        private Timer[] m_atmrPlsPvwTimer;
 
         private void fillSceneElectionDateCombo()
         {
@@ -767,8 +736,6 @@ namespace ElectionsPlayer
             return nRetVal;
         }
 
-        int m_nXPrCmdThreadsInUse = 0;
-        object m_objXPrCmdThreadLock = new object();
 
         private void changeXPrCmdThreadUsage(bool bIncrement)
         {

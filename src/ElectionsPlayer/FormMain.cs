@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using MineRia;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.UI.Data;
+using BLSoft;
+using ReaderUtils;
 
 namespace ElectionsPlayer
 {

@@ -8,6 +8,7 @@ using Telerik.WinControls;
 using Telerik.WinControls.Primitives;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.UI.Data;
+using ReaderUtils;
 
 namespace ElectionsPlayer
 {
@@ -357,7 +358,7 @@ namespace ElectionsPlayer
 		{
 			if (ChkTckBugThumb.Checked)
 			{
-				showThumbnailFromCombo(PbxTckThumb, CboTckBugScene);
+				showThumbnailFromCombo(PbxTckThumb, CboTckBugScene, null, false);
 				clearTckChkThumbsExcept(ChkTckBugThumb);
 			}
 		}
@@ -394,7 +395,7 @@ namespace ElectionsPlayer
 		{
 			if (ChkTckSponsorThumb.Checked)
 			{
-				showThumbnailFromCombo(PbxTckThumb, CboTckSponsorScene);
+				showThumbnailFromCombo(PbxTckThumb, CboTckSponsorScene, null, false);
 				clearTckChkThumbsExcept(ChkTckSponsorThumb);
 			}
 		}
@@ -435,7 +436,7 @@ namespace ElectionsPlayer
 		{
 			if (ChkTckTimerThumb.Checked)
 			{
-				showThumbnailFromCombo(PbxTckThumb, CboTckTimerScene);
+				showThumbnailFromCombo(PbxTckThumb, CboTckTimerScene, null, false);
 				clearTckChkThumbsExcept(ChkTckTimerThumb);
 			}
 		}

@@ -4,32 +4,18 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO.Ports;
 using System.Linq;
-using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
 using Chameleon;
 using Chameleon.API;
 using BLSoft;
-using BLSoft.BLCgDelegates;
-using BLSoft.BLCgScene;
-using Telerik.WinControls.UI.Export;
-using BLSoft.BLCgSceneAssetInfo;
 using SocketMessaging;
 using MySql.Data.MySqlClient;
-using BLSoft.BLResultsData;
-using BLSoft.BLCgSceneAutoData;
-using BLSoft.BLCgSceneAssetList;
-using BLSoft.BLCgSceneAutoUtility;
-using BLSoft.BLCgSceneAssetUtility;
-using BLSoft.BLCgSceneAytoData;
-using Services;
 using ReaderUtils;
-using Durados.CommunicationCode.Socket;
 using System.CodeDom;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
-using Lazy_Capital;
 using Telerik.WinControls.UI;
 using Telerik.WinControls;
 using System.ComponentModel;
@@ -311,7 +297,7 @@ namespace ElectionsPlayer
             List<Caption> lstCaps = getCaptionsListFromBoard(objBoard);
             if (Board.IsTypeParty(objBoard))
             {
-                BLWebSceneParty cgParty = (BLWebSceneParty)cgData;
+                BLCgSceneParty cgParty = (BLCgSceneParty)cgData;
                 ContestPlaylist objCntPls = null;
                 EventInfo objEvt = null;
                 if (RdoTckUtlPartyPlaylist.IsChecked)

@@ -7,9 +7,8 @@ using System.Windows.Forms;
 using BLSoft;
 
 using Telerik.WinControls;
-using Telerik.WinControls.Data;
-using Telerik.WinControls.Layouts;
 using Telerik.WinControls.UI;
+using ReaderUtils;
 
 namespace ElectionsPlayer
 {

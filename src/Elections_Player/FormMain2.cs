@@ -8,26 +8,16 @@ using System.Timers;
 using System.Windows.Forms;
 
 using BLSoft;
-using BLSoft.CharGen.ChyronHego.Caption;
-using BLSoft.CharGen.ChyronHego.Capture;
-using BLSoft.CharGen.ChyronHego.Scene;
-using BLSoft.VideoCG.BrightCove;
-using BLSoft.WebCG;
-using ElectionsPlayer.ALOTest352;
-using ElectionsPlayer.LEDController;
-using ElectionsPlayer.MiranaTest352;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Telerik.WinControls;
-using Telerik.WinControls.Data;
 using Telerik.WinControls.Primitives;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.UI.Data;
 using Telerik.WinControls.UI.Docking;
-using Telerik.WinControls.UI.Export;
-using UniverseCG;
 using Action = System.Action;
 using Timer = System.Windows.Forms.Timer;
+using ReaderUtils;
 
 namespace ElectionsPlayer
 {
@@ -781,7 +771,7 @@ namespace ElectionsPlayer
 			// update scene data (prepare for Take that will come from operator press)
 			if (Board.IsTypeChoice(objBoard))
 			{
-				BLWebSceneCandidate objSceneData = (BLWebSceneCandidate)objBoardSceneTag;
+				BLCgSceneCandidate objSceneData = (BLCgSceneCandidate)objBoardSceneTag;
 
 				//construct our candidate
 				List<Candidate> alstCandidates = new List<Candidate>();
@@ -809,7 +799,7 @@ namespace ElectionsPlayer
 			}
 			else if (Board.IsTypeArea(objBoard))
 			{
-				BLWebSceneDistrict objSceneData = (BLWebSceneDistrict)objBoardSceneTag;
+				BLCgSceneDistrict objSceneData = (BLCgSceneDistrict)objBoardSceneTag;
 
 				ContestInfo objCurContest = getCboContest(CboScnContest);
 				PlayoutInfo objInfo = null;
@@ -884,7 +874,7 @@ namespace ElectionsPlayer
 			}
 			else if (Board.IsTypeParty(objBoard))
 			{
-				BLWebSceneParty objSceneData = (BLWebSceneParty)objBoardSceneTag;
+				BLCgSceneParty objSceneData = (BLCgSceneParty)objBoardSceneTag;
 
 				ContestPlaylist objCurPlaylist = null;
 				EventInfo objCurEvent = null;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using BLSoft;
+using ReaderUtils;
 
 // Place all functions related to the functions in the 'FormPlaylist' class here.
 

@@ -8,24 +8,19 @@ using System.Xml.Serialization;
 
 using Telerik.WinControls;
 using Telerik.WinControls.UI;
-using Telerik.WinControls.UI.JsonSerialization;
 
 using Newtonsoft.Json;
 using Chameleon.API;
 using SocketMessaging;
 using ReaderUtils;
-using MineRia;
 
 using ElectionsPlayer.Properties;
 using System.Runtime.CompilerServices;
+using BLSoft;
 
 namespace ElectionsPlayer {
   public partial class FormMain: Telerik.WinControls.UI.RadForm {
     #region Ticker
-    private ContestInfo m_objTckRdgResultsCurContest;
-    private PlaylistItem m_objTckRdgResultsCurAsyncItem;
-    private PlaylistItem m_objTckRdgResultsCurPvwAsyncItem;
-    private PlayoutInfo m_objTckRdgResultsPlayInfo;
 
     private int updateTickerList(ref List<TickerItem> lstItems, OutputSceneType eOutType) {
       NewsUsageInfo objNewsUsage = Globals.GetNewsUsageInfoForOutType(eOutType);
@@ -192,11 +187,6 @@ namespace ElectionsPlayer {
     #endregion
 
     #region Ticker Top Parties
-    private List<ContestInfo> m_lstTckTtlPartyContest;
-    private List<Party> m_lstTckTtlPartyParties;
-    private PlayoutInfo m_objTckTtlPartyPlayInfo;
-    private PlaylistItem m_objTckTtlPartyCurAsyncItem;
-    private PlaylistItem m_objTckTtlPartyCurPvwAsyncItem;
 
     private bool showTckTtlPartyAsync(bool bPreview) {
       if(!bPreview) {
@@ -377,7 +367,7 @@ namespace ElectionsPlayer {
 
       List<Caption> lstCaptions = getCaptionsListFromBoard(objBoard);
       if(Board.IsTypeParty(objBoard)) {
-        BLWebSceneParty objSceneParty = (BLWebSceneParty)objSceneTags;
+        BLCgSceneParty objSceneParty = (BLCgSceneParty)objSceneTags;
 
         ContestPlaylist objContestPlaylist = null;
         EventInfo objEvent = null;
@@ -723,7 +713,7 @@ namespace ElectionsPlayer {
 
       List<Caption> lstCaptions = getCaptionsListFromBoard(objBoard);
       if(Board.IsTypeArea(objBoard)) {
-        BLWebSceneDistrict objSceneDistrict = (BLWebSceneDistrict)objSceneTags;
+        BLCgSceneDistrict objSceneDistrict = (BLCgSceneDistrict)objSceneTags;
 
         ContestInfo objContest = getCboContest(CboTckRdgResultsContest);
         if(Globals.DebugLog) {

@@ -3,10 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using Telerik.WinControls;
-using Telerik.WinControls.Data;
-using Telerik.WinControls.Enumerations;
 using Telerik.WinControls.UI;
-using Telerik.WinControls.UI.Localization;
 
 using BLSoft;
 using MySql.Data.MySqlClient;

@@ -10,16 +10,12 @@ using System.Reflection;
 using System.Linq;
 using Newtonsoft.Json;
 using Telerik.WinControls.UI;
+using ReaderUtils;
 
 namespace ElectionsPlayer
 {
     partial class FormMain
     {
-        bool m_bTckRdgResultsSelfChange = false;
-        bool m_bTckRdgResultsQuickTimer = false;
-        bool m_bTckRdgResultsAllRdgRestart = false;
-        ContestInfo m_objTckRdgResultsCurContest = null;
-        PlayoutInfo m_objTckRdgResultsPlayInfo = null;
 
         #region Timer Results Methods
 
@@ -155,7 +151,7 @@ namespace ElectionsPlayer
                     if (nOldSelIndex == nSelIndex || nOldSelIndex < 0)
                         return false;
                     objBoard.SceneTag = null;
-                    refreshTckRdgResultsData(objBoard);
+                    refreshTckRdgResultsData(objBoard, false);
                     bZeroVote = isTckRdgResultsZeroVotesRiding(objBoard);
                 } while (bZeroVote);
             }
@@ -455,7 +451,6 @@ namespace ElectionsPlayer
         }
 
         TimeSpan m_tsTckTimerDiff = TimeSpan.MinValue;
-        DateTime m_dtTckTimerShown = DateTime.MinValue;
 
         private bool checkTckTimerIsPassedEnd(TimeSpan tsDiff, ref int nEndTotalSecs, ref long nEndTicks)
         {
