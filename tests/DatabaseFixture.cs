@@ -10,7 +10,7 @@ namespace ElectionsPlayer.Tests
 	/// </summary>
 	public class DatabaseFixture
 	{
-		public const string DatabaseName = "elections_test";
+		public static readonly string DatabaseName = Environment.GetEnvironmentVariable("EP_DB_NAME") ?? "elections_test";
 
 		public DatabaseFixture()
 		{
