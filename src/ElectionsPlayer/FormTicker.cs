@@ -86,7 +86,7 @@ namespace ElectionsPlayer
 			RadRadioButton objRdo = (sender as RadRadioButton);
 			if (objRdo.IsChecked)
 			{
-				ElectionSortOrder nNewOrder = (objRdo == RdoTckRdgResultsSortID) ? ElectionSortOrder.ID : ElectionSortOrder.Status;
+				ElectionSortOrder nNewOrder = (objRdo == RdoTckRdgResultsSortID) ? ElectionSortOrder.ID : ElectionSortOrder.ALPHA;
 				if (Globals.TckRdgResultsContestSortOrder != nNewOrder)
 				{
 					Globals.TckRdgResultsContestSortOrder = nNewOrder;
