@@ -192,25 +192,25 @@ namespace ElectionsPlayer
             {
                 if (board.captionCount == 4)
                 {
-                    for (int i = 1; i < arrLblCaptions.Length; i++)
+                    for (int i = 1; i < arrLblCaptions.Length + 1; i++)
                     {
-                        arrLblCaptions[i].Text = board.captionCount > i ? board.captions[i] : "";
+                        arrLblCaptions[i - 1].Text = board.captionCount > i ? board.captions[i] : "";
                     }
-                    for (int i = 1; i < arrTbxCaptions.Length; i++)
+                    for (int i = 1; i < arrTbxCaptions.Length + 1; i++)
                     {
-                        arrTbxCaptions[i].Text = item.captionCount > i ? item.captions[i] : "";
+                        arrTbxCaptions[i - 1].Text = item.captionCount > i ? item.captions[i] : "";
                     }
                     tbxPlsCaptionsShown.Text = "2 - 4";
                 }
                 else if (board.captionCount == 5)
                 {
-                    for (int i = 2; i < arrLblCaptions.Length; i++)
+                    for (int i = 2; i < arrLblCaptions.Length + 2; i++)
                     {
-                        arrLblCaptions[i].Text = board.captionCount > i ? board.captions[i] : "";
+                        arrLblCaptions[i - 2].Text = board.captionCount > i ? board.captions[i] : "";
                     }
-                    for (int i = 2; i < arrTbxCaptions.Length; i++)
+                    for (int i = 2; i < arrTbxCaptions.Length + 2; i++)
                     {
-                        arrTbxCaptions[i].Text = item.captionCount > i ? item.captions[i] : "";
+                        arrTbxCaptions[i - 2].Text = item.captionCount > i ? item.captions[i] : "";
                     }
                     tbxPlsCaptionsShown.Text = "3 - 5";
                 }
