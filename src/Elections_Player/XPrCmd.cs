@@ -46,7 +46,7 @@ namespace ElectionsPlayer
 		{
 			lock (m_alsCmds.SyncRoot)
 			{
-				if (indexOf(cmdType) < 0)
+				if (indexOf(cmdType, args) < 0)
 					addCmd(new XPrCmd(cmdType, args), false);
 			}
 		}
@@ -54,7 +54,7 @@ namespace ElectionsPlayer
 		{
 			lock (m_alsCmds.SyncRoot)
 			{
-				for (int nCmd = indexOf(cmdType); nCmd >= 0; nCmd = indexOf(cmdType))
+				for (int nCmd = indexOf(cmdType, args); nCmd >= 0; nCmd = indexOf(cmdType, args))
 					m_alsCmds.RemoveAt(nCmd);
 				addCmd(new XPrCmd(cmdType, args), true);
 			}
@@ -96,12 +96,22 @@ namespace ElectionsPlayer
 					m_alsCmds.Add(cmdXPr);
 			}
 		}
-		private int indexOf(XPrCmdType cmdType)
+		private int indexOf(XPrCmdType cmdType, Object[] args)
 		{
 			for (int nCmd = 0; nCmd < m_alsCmds.Count; nCmd++)
-				if (((XPrCmd)m_alsCmds[nCmd]).Type == cmdType)
+				if (((XPrCmd)m_alsCmds[nCmd]).Type == cmdType && isSameArgs(((XPrCmd)m_alsCmds[nCmd]).Args, args))
 					return nCmd;
 			return -1;
+		}
+		/// <summary>Whether a queued command's arguments are the ones given (the same item, tab...)</summary>
+		private static bool isSameArgs(ArrayList alsArgs, Object[] args)
+		{
+			if (args == null || alsArgs.Count != args.Length)
+				return args == null && alsArgs.Count == 0;
+			for (int nArg = 0; nArg < args.Length; nArg++)
+				if (!Equals(alsArgs[nArg], args[nArg]))
+					return false;
+			return true;
 		}
 		#endregion
 	}
