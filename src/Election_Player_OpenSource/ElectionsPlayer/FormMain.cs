@@ -267,6 +267,7 @@ namespace ElectionsPlayer
 			try
 			{
 				grdView.SaveLayout(strFile);
+				Globals.RdnGridLayoutVersion = Globals.RdnGridImplLayoutVersion;
 			}
 			catch (Exception exc)
 			{
