@@ -2268,7 +2268,7 @@ namespace ElectionsPlayer
                                                     Candidate.MakeDisplayName(objCand), objCand.contestID));
                         continue;
                     }
-                    int nCandPos = lstCands.FindIndex(c => c.ID == objCand.ID);
+                    int nCandPos = lstCands.FindIndex(c => c != null && c.ID == objCand.ID);
                     if (nCandPos >= 0)
                     {
                         objCandVotes.contest = objContest;
