@@ -245,7 +245,10 @@ namespace ElectionsPlayer
                                     // setup tags to save
                                     List<CgRefTag> lstTagSaving = null;
                                     if (Board.IsTypeParty(brd))
+                                    {
                                         lstTagSaving = BLCgSceneParty.GetAllowedTagsList();
+                                        new BLCgSceneParty(scn);    // keeps the scene's party page size (its highest party tag index)
+                                    }
                                     else if (Board.IsTypeArea(brd))
                                         lstTagSaving = BLCgSceneDistrict.GetAllowedTagsList();
                                     else if (Board.IsTypeChoice(brd))
