@@ -648,6 +648,7 @@ namespace ElectionsPlayer
                             if (m_bScnAllContestRestart)
                             {
                                 m_bScnAllContestRestart = false;
+                                m_objScnPlayInfo.ChoiceIndex = 0;
                             }
                             else
                             {
