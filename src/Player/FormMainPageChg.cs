@@ -153,11 +153,11 @@ namespace ElectionsPlayer {
 
         /// <summary>
         /// This routine supports the main menu Web-ReconnectOut5-Click action.
-        /// It reconnects web output 4.
+        /// It reconnects web output 5.
         /// </summary>
         private void MenuWebReconnectOut5_Click(object sender, EventArgs e)
         {
-            reconnectOutput(WebOutputType.Output4);
+            reconnectOutput(WebOutputType.Output5);
             setupWebMenus();
         }
 

@@ -752,7 +752,7 @@ namespace ElectionsPlayer
 		private void setupHeadshotCache()
 		{
 			Globals.HeadshotsFolderDB = Globals.HeadshotsFolder;
-			string strDBName = "Globals.DatabaseName";
+			string strDBName = Globals.DatabaseName;
 			if (strDBName.Length > 0)
 			{
 				string strSubFolder = Globals.HeadshotsFolder;
