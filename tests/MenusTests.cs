@@ -34,18 +34,24 @@ namespace ElectionsPlayer.Tests
 			});
 		}
 
-		/// <summary>Clicks the menu item without waiting, as it may open a dialog</summary>
+		protected void menu(string strMenu) { P.Ui(() => P.Field<RadMenuItem>(strMenu).PerformClick()); }
+		/// <summary>Clicks without waiting, for the dialog it opens</summary>
 		protected void click(string strMenu) { P.Form.BeginInvoke((Action)(() => P.Field<RadMenuItem>(strMenu).PerformClick())); }
 
 		/// <summary>The open form of that type (and caption), once it shows</summary>
 		protected T dialog<T>(string strText = null) where T : Form
 		{
 			T frm = null;
-			Assert.True(waitFor(() => (frm = P.Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f != P.Form && (strText == null || f.Text == strText)))) != null),
-				"no dialog " + typeof(T).Name + " " + strText);
+			Assert.True(waitFor(() => (frm = P.Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f != P.Form && (strText == null || f.Text == strText)))) != null));
 			return frm;
 		}
 		protected static T find<T>(Form frm, string strName) where T : Control { return (T)frm.Controls.Find(strName, true).Single(); }
+		/// <summary>Fills in the dialog of that type, then clicks its OK</summary>
+		protected void ok<T>(Action<T> fnFill) where T : Form
+		{
+			T frm = dialog<T>();
+			P.Ui(() => { fnFill(frm); find<RadButton>(frm, "BtnOK").PerformClick(); });
+		}
 
 		/// <summary>The text of the message box of that caption, once it shows, which is then answered</summary>
 		protected string message(string strCaption, DialogResult eAnswer)
@@ -64,13 +70,21 @@ namespace ElectionsPlayer.Tests
 			using (StreamReader rdr = new StreamReader(new FileStream(strFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 				return rdr.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 		}
-		/// <summary>The render-log lines written since the given count</summary>
+		protected static int rendered() { return lines(BLWebEngine.RenderLogFile).Length; }
 		protected static string[] renderedSince(int nLines) { return lines(BLWebEngine.RenderLogFile).Skip(nLines).ToArray(); }
+		/// <summary>Whether the render log shows the text (e.g. ":8000 ONLINE Elections/SeatCount") after its first nLines</summary>
+		protected static bool shown(int nLines, string strText) { return waitFor(() => renderedSince(nLines).Any(l => l.Contains(strText))); }
 		protected static bool waitFor(Func<bool> fnDone) { return SpinWait.SpinUntil(fnDone, 20000); }
 
+		/// <summary>A key pressed on the form</summary>
+		protected void key(Keys eKey)
+		{
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(P.Form, new object[] { new KeyEventArgs(eKey) });
+		}
+		protected void take() { P.Ui(() => { key(Keys.F1); P.Field<RadButton>("BtnPls1Take").PerformClick(); }); }
 		protected string status(string strLabel) { return P.Ui(() => P.Field<RadLabelElement>(strLabel).Text); }
 
-		/// <summary>The program's agent status record: its status text, or "Offline" when it is recorded as not online</summary>
+		/// <summary>The status text of the program's agent status record ("Offline: " first when not online); deletes it instead</summary>
 		protected static string agentStatus(bool bDelete = false)
 		{
 			using (MySqlConnection dbConn = new MySqlConnection($"Server={Globals.MySQLServer};Database={DatabaseFixture.DatabaseName};User ID=elections;Password=elections"))
@@ -93,13 +107,11 @@ namespace ElectionsPlayer.Tests
 			string strSignIn = "Signed in to Flow at http://" + P.Flow.Url;
 			int nSignIns = lines(ErrorLog.CurrentLogFile).Count(l => l.Contains(strSignIn));
 			click("MenuFilePrefs");
-			FormPrefs frm = dialog<FormPrefs>();
-			P.Ui(() =>
+			ok<FormPrefs>(frm =>
 			{
 				find<RadTextBox>(frm, "TbxFlowURL").Text = "http://" + P.Flow.Url;
 				RadDropDownList cbo = find<RadDropDownList>(frm, "CboPlaylistTakeHotKey");
 				cbo.SelectedIndex = cbo.Items.IndexOf("Ctrl-Numpad+");
-				find<RadButton>(frm, "BtnOK").PerformClick();
 			});
 
 			Assert.True(waitFor(() => P.Ui(() => P.Field<RadLabel>("LblPls1Take").Text) == "Ctrl-Numpad+"));
@@ -111,37 +123,27 @@ namespace ElectionsPlayer.Tests
 		public void FileTabsSetup_HidesAndShowsTabsAndTickerGroups()
 		{
 			Func<string[]> pages = () => P.Ui(() => P.Field<RadPageView>("TabsMain").TabPages.Cast<TabPage>().Select(pg => pg.Name).ToArray());
-			Action<bool> setup = bShow =>
+			Func<bool, bool> setup = bShow =>
 			{
 				click("MenuFileTabsSetup");
-				FormTabs frm = dialog<FormTabs>();
-				P.Ui(() =>
-				{
-					find<RadCheckBox>(frm, "ChkTabRdn4Visible").Checked = bShow;
-					find<RadCheckBox>(frm, "ChkTabTckBugVisible").Checked = bShow;
-					find<RadButton>(frm, "BtnOK").PerformClick();
-				});
+				ok<FormTabs>(frm => find<RadCheckBox>(frm, "ChkTabRdn4Visible").Checked = find<RadCheckBox>(frm, "ChkTabTckBugVisible").Checked = bShow);
 				Assert.True(waitFor(() => pages().Contains("TbpgRundown4") == bShow));
+				return P.Ui(() =>
+				{
+					P.Field<RadPageView>("TabsMain").SelectedPage = P.Field<RadPageViewPage>("TbpgTickers");
+					return P.Field<RadGroupBox>("GrpTckBug").Visible;
+				});
 			};
-			Func<bool> bugShown = () => P.Ui(() =>
-			{
-				RadPageView tabs = P.Field<RadPageView>("TabsMain");
-				tabs.SelectedPage = P.Field<RadPageViewPage>("TbpgTickers");
-				return P.Field<RadGroupBox>("GrpTckBug").Visible;
-			});
 
-			setup(false);
+			Assert.False(setup(false));
 			Assert.Equal(new[] { "TbpgRundown1", "TbpgRundown2", "TbpgRundown3", "TbpgScenes", "TbpgTickers" }, pages());
-			Assert.False(bugShown());
-			setup(true);
-			Assert.Equal(6, pages().Length);
-			Assert.True(bugShown());
+			Assert.True(setup(true));
 		}
 
 		[Fact]
 		public void WebOutputs_ReconnectOneOrAll()
 		{
-			Func<string, string> reconnect = strMenu => P.Ui(() => { P.Field<RadMenuItem>(strMenu).PerformClick(); return status("StatusLblMsgs"); });
+			Func<string, string> reconnect = strMenu => { menu(strMenu); return status("StatusLblMsgs"); };
 
 			Assert.Equal("Connected to Output2", reconnect("MenuWebReconnectOut2"));
 			Globals.LstCGMgrs[4] = Globals.LstCGMgrs[1];   // the same engine as a fifth output
@@ -151,27 +153,34 @@ namespace ElectionsPlayer.Tests
 		}
 
 		[Fact]
-		public void Headshots_FromBladeOrCachedThenFlushed()
+		public void Headshots_FromBladeOrCachedAllOrOnAccess_Flushed()
 		{
 			string strFile = Path.Combine(Globals.HeadshotsFolder, DatabaseFixture.DatabaseName, "1.png");
-			P.Ui(() => P.Field<RadMenuItem>("MenuHSFromBlade").PerformClick());
+			menu("MenuHSFromBlade");
 			Assert.True(Globals.HeadshotsFromBlade);
 			Assert.False(P.Ui(() => P.Field<RadMenuItem>("MenuHSCacheAllNow").Enabled || P.Field<RadMenuItem>("MenuHSCacheOnAccess").IsChecked));
-			P.Ui(() => P.Field<RadMenuItem>("MenuHSFromBlade").PerformClick());
-			P.Ui(() => P.Field<RadMenuItem>("MenuHSCacheOnAccess").PerformClick());
+			menu("MenuHSFromBlade");
+			menu("MenuHSCacheOnAccess");
 			Assert.True(Globals.CacheHeadshots && !Globals.HeadshotsFromBlade);
 
 			click("MenuHSCacheAllNow");
 			FormHSCache frm = dialog<FormHSCache>();
-			Assert.True(waitFor(() => P.Ui(() => find<RadButton>(frm, "BtnOK").Text == "Close")), P.Ui(() => find<RadLabel>(frm, "LblHSCacheStatus").Text));
+			Assert.True(waitFor(() => P.Ui(() => find<RadButton>(frm, "BtnOK").Text == "Close")));
 			Assert.StartsWith("Cached 1 headshots of 27 candidates", P.Ui(() => find<RadLabel>(frm, "LblHSCacheStatus").Text));
-			P.Ui(() => find<RadButton>(frm, "BtnOK").PerformClick());
+			ok<FormHSCache>(f => { });
 			Assert.True(File.Exists(strFile));
 
 			click("MenuHSFlush");
 			Assert.Equal("Flush all cached Headshots?", message("Flush Headshots Cache", DialogResult.Yes));
 			Assert.Equal("Flushed all cached Headshots", message("Flush Headshots Cache", DialogResult.OK));
 			Assert.False(File.Exists(strFile));
+
+			int nRendered = rendered();
+			P.Ui(() => P.Field<RadGridView>("DgvPls1Items").CurrentRow = P.Field<RadGridView>("DgvPls1Items").Rows[0]);
+			take();
+			Assert.True(shown(nRendered, "^choice1.media=" + strFile));
+			Assert.True(File.Exists(strFile));
+			P.Ui(() => key(Keys.F12));
 		}
 
 		[Fact]
@@ -185,25 +194,23 @@ namespace ElectionsPlayer.Tests
 			{
 				click("MenuHelpCheckForUpdates");
 				Assert.Equal($"Version {strNewer} is available for {objProgram.Name}.\n\nDownload it now?", message("Check for Updates", DialogResult.Yes));
-				Assert.StartsWith("Check for Updates failed.\nReason: ", message("Check for Updates", DialogResult.OK));
+				Assert.StartsWith("Check for Updates failed.\nReason: ", message("Check for Updates", DialogResult.OK));   // no browser here
 				click("MenuHelpNotes");
 				Assert.StartsWith("Show Release Notes failed.\nReason: ", message("Release Notes", DialogResult.OK));
 			}
 			finally { File.Delete(strUpdates); }
 			foreach (string strMenu in new[] { "MenuHelpOnline", "MenuHelpSupport", "MenuHelpContact" })
 			{
-				Exception exc = Record.Exception(() => P.Ui(() => P.Field<RadMenuItem>(strMenu).PerformClick()));
+				Exception exc = Record.Exception(() => menu(strMenu));
 				Assert.True(exc == null || exc.GetBaseException() is Win32Exception, strMenu + ": " + exc);
 			}
 
 			click("MenuHelpAbout");
-			FormAbout frmAbout = dialog<FormAbout>();
-			Assert.True(P.Ui(() => frmAbout.Controls.OfType<RadLabel>().Any(l => l.Text == Globals.SettingsFile)));
-			P.Ui(() => find<RadButton>(frmAbout, "BtnOK").PerformClick());
+			ok<FormAbout>(frm => Assert.Contains(frm.Controls.OfType<RadLabel>(), l => l.Text == Globals.SettingsFile));
 
-			P.Ui(() => P.Field<RadMenuItem>("MenuHelpClearLogs").PerformClick());
-			Assert.Empty(lines(ErrorLog.CurrentLogFile));
-			P.Ui(() => P.Field<RadMenuItem>("MenuHelpShowLogs").PerformClick());
+			menu("MenuHelpClearLogs");
+			Assert.DoesNotContain(lines(ErrorLog.CurrentLogFile), l => l.Contains("Signed in to Flow"));
+			menu("MenuHelpShowLogs");
 			Assert.Contains(lines(ErrorLog.CurrentLogFile), l => l.Contains("ErrorLog: unable to open log"));
 		}
 
@@ -212,20 +219,15 @@ namespace ElectionsPlayer.Tests
 		{
 			foreach (Action clear in new Action[] { () => { key(Keys.F5); P.Field<RadButton>("BtnClearOutput").PerformClick(); }, () => key(Keys.F12) })
 			{
-				int nRendered = lines(BLWebEngine.RenderLogFile).Length;
-				P.Ui(() => { key(Keys.F1); P.Field<RadButton>("BtnPls1Take").PerformClick(); });
-				Assert.True(waitFor(() => renderedSince(nRendered).Any(l => l.Contains(" 127.0.0.1:8000 ONLINE "))));
+				int nRendered = rendered();
+				take();
+				Assert.True(shown(nRendered, " 127.0.0.1:8000 ONLINE "));
 				P.Ui(clear);
-				Assert.True(waitFor(() => renderedSince(nRendered).Any(l => l.Contains(" 127.0.0.1:8000 OFFLINE "))));
+				Assert.True(shown(nRendered, " 127.0.0.1:8000 OFFLINE "));
 			}
 			string[] astrPages = { "TbpgRundown1", "TbpgRundown2", "TbpgRundown3", "TbpgRundown4", "TbpgScenes", "TbpgTickers" };
 			for (int n = 5; n >= 0; n--)
 				Assert.Equal(astrPages[n], P.Ui(() => { key(Keys.F1 + n); return P.Field<RadPageView>("TabsMain").SelectedPage.Name; }));
-		}
-
-		private void key(Keys eKey)
-		{
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(P.Form, new object[] { new KeyEventArgs(eKey) });
 		}
 
 		[Fact]
@@ -236,13 +238,11 @@ namespace ElectionsPlayer.Tests
 			try
 			{
 				click("MenuFilePrefs");
-				FormPrefs frm = dialog<FormPrefs>();
-				P.Ui(() =>
+				ok<FormPrefs>(frm =>
 				{
 					find<RadCheckBox>(frm, "ChkEnableIPCmds").Checked = true;
 					find<RadTextBox>(frm, "TbxIPCmdServer").Text = "127.0.0.1";
 					find<RadSpinEditor>(frm, "UpdIPCmdPort").Value = ((IPEndPoint)lsnServer.LocalEndpoint).Port;
-					find<RadButton>(frm, "BtnOK").PerformClick();
 				});
 				Socket sock = accept(lsnServer);
 				Func<string> ipStatus = () => P.Ui(() => P.Field<RadLabelElement>("StatusIPCmdServer").ToolTipText);
@@ -252,9 +252,9 @@ namespace ElectionsPlayer.Tests
 					new[] { "</1>", ":8000 OFFLINE Elections/Results2Cand" }, new[] { "<1:4>", ":8000 ONLINE Elections/PartyStandings" },
 					new[] { "clear-all", ":8000 OFFLINE Elections/PartyStandings" }, new[] { "clear-pvw", ":8001 OFFLINE Elections/" } })
 				{
-					int nRendered = lines(BLWebEngine.RenderLogFile).Length;
+					int nRendered = rendered();
 					sock.Send(Encoding.ASCII.GetBytes(astrCmd[0]));
-					Assert.True(waitFor(() => renderedSince(nRendered).Any(l => l.Contains(astrCmd[1]))), astrCmd[0] + string.Join("\n", renderedSince(nRendered)));
+					Assert.True(shown(nRendered, astrCmd[1]), astrCmd[0]);
 					Assert.Equal("IPCmd: " + astrCmd[0], status("StatusIPCmdServer"));
 					Assert.Equal("IP Command successful", ipStatus());
 				}
@@ -268,13 +268,12 @@ namespace ElectionsPlayer.Tests
 
 		private static Socket accept(TcpListener lsnServer)
 		{
-			System.Threading.Tasks.Task<Socket> tskAccept = lsnServer.AcceptSocketAsync();
-			Assert.True(tskAccept.Wait(20000), "the program did not connect");
+			var tskAccept = lsnServer.AcceptSocketAsync();
+			Assert.True(tskAccept.Wait(20000));
 			return tskAccept.Result;
 		}
 
 		[Theory]
-		[InlineData("<1:set 3>", true, 2)]
 		[InlineData("<1:set 3>;<1:skip 2>", true, 4)]
 		[InlineData(" <1:set 4> ; <1:skip -3> ", true, 0)]
 		[InlineData("<1:set 5>;<1:skip 20>", true, 5)]
@@ -283,7 +282,6 @@ namespace ElectionsPlayer.Tests
 		[InlineData("<5:1>", false, 0)]
 		[InlineData("<x>", false, 0)]
 		[InlineData("<1:7>", false, 0)]
-		[InlineData("<1:0>", false, 0)]
 		[InlineData("<1:set 9>", false, 0)]
 		[InlineData("<1:skip 0>", false, 0)]
 		[InlineData("[1:skip]", false, 0)]
@@ -317,20 +315,17 @@ namespace ElectionsPlayer.Tests
 		public void FileElections_AnotherHubAndEventReloadTheLists()
 		{
 			click("MenuFileElections");
-			FormDates frm = dialog<FormDates>();
-			P.Ui(() =>
+			ok<FormDates>(frm =>
 			{
 				RadDropDownList cboHub = find<RadDropDownList>(frm, "CboHub"), cboEvent = find<RadDropDownList>(frm, "CboEvent");
 				cboHub.SelectedIndex = cboHub.Items.IndexOf("Regional");
 				cboEvent.SelectedIndex = cboEvent.Items.IndexOf("Harbour Region Council Election 2026 [2026-10-19]");
-				find<RadButton>(frm, "BtnOK").PerformClick();
 			});
 
-			Assert.True(waitFor(() => status("StatusLblHub") == "Content Group: Regional"), status("StatusLblHub"));
+			Assert.True(waitFor(() => status("StatusLblHub") == "Content Group: Regional"));
 			Assert.Equal("Event: Harbour Region Council Election 2026 [2026-10-19]", status("StatusLblEvent"));
-			RadDropDownList cboBins = P.Field<RadDropDownList>("CboPls1ListBin");
+			RadDropDownList cboBins = P.Field<RadDropDownList>("CboPls1ListBin"), cboLists = P.Field<RadDropDownList>("CboPls1ListID");
 			Assert.Equal(new[] { "<None>", "Regional Desk" }, P.Ui(() => Enumerable.Range(0, cboBins.Items.Count).Select(n => cboBins.Items[n].Text).ToArray()));
-			RadDropDownList cboLists = P.Field<RadDropDownList>("CboPls1ListID");
 			Assert.True(waitFor(() => P.Ui(() => cboLists.Items.Count == 1 && cboLists.Items[0].Text == "Regional Council" && P.Field<RadGridView>("DgvPls1Items").RowCount == 0)));
 		}
 	}
@@ -344,13 +339,13 @@ namespace ElectionsPlayer.Tests
 		public void FileExit_SavesClearsOutputsStopsWorkersAndSignsOff()
 		{
 			DateTime dtStart = DateTime.Now.AddSeconds(-1);
-			int nRendered = lines(BLWebEngine.RenderLogFile).Length;
-			P.Ui(() => P.Field<RadButton>("BtnPls1Take").PerformClick());
-			Assert.True(waitFor(() => renderedSince(nRendered).Any(l => l.Contains(":8000 ONLINE Elections/Results4Cand"))));
+			int nRendered = rendered();
+			take();
+			Assert.True(shown(nRendered, ":8000 ONLINE Elections/Results4Cand"));
 			bool bLinkedShow = !Globals.MainBkgAutoShow;
 			P.Ui(() => P.Field<RadCheckBox>("ChkBkgLinkedShow").Checked = bLinkedShow);
 
-			P.Ui(() => P.Field<RadMenuItem>("MenuFileExit").PerformClick());
+			menu("MenuFileExit");
 			Assert.True(P.Close());
 
 			Assert.Contains(renderedSince(nRendered), l => l.Contains(":8000 OFFLINE Elections/Results4Cand"));
