@@ -168,6 +168,7 @@ namespace ElectionsPlayer.Tests
 			Assert.True(waitFor(() => P.Ui(() => find<RadButton>(frm, "BtnOK").Text == "Close")));
 			Assert.StartsWith("Cached 1 headshots of 27 candidates", P.Ui(() => find<RadLabel>(frm, "LblHSCacheStatus").Text));
 			ok<FormHSCache>(f => { });
+			Assert.True(waitFor(() => P.Ui(() => !frm.Visible)));
 			Assert.True(File.Exists(strFile));
 
 			click("MenuHSFlush");
@@ -312,8 +313,10 @@ namespace ElectionsPlayer.Tests
 		public MenusElectionsTests(FormMainFixture objProgram) : base(objProgram) { }
 
 		[Fact]
-		public void FileElections_AnotherHubAndEventReloadTheLists()
+		public void FileElections_AnotherHubAndEventReloadTheListsThenClearAllStillWorks()
 		{
+			P.Ui(() => P.Field<RadGridView>("DgvPls1Items").CurrentRow = P.Field<RadGridView>("DgvPls1Items").Rows[2]);   // an area item
+			Assert.True(waitFor(() => P.Ui(() => P.Field<RadTextBox>("TbxPls1Event").Tag != null)));
 			click("MenuFileElections");
 			ok<FormDates>(frm =>
 			{
@@ -327,6 +330,7 @@ namespace ElectionsPlayer.Tests
 			RadDropDownList cboBins = P.Field<RadDropDownList>("CboPls1ListBin"), cboLists = P.Field<RadDropDownList>("CboPls1ListID");
 			Assert.Equal(new[] { "<None>", "Regional Desk" }, P.Ui(() => Enumerable.Range(0, cboBins.Items.Count).Select(n => cboBins.Items[n].Text).ToArray()));
 			Assert.True(waitFor(() => P.Ui(() => cboLists.Items.Count == 1 && cboLists.Items[0].Text == "Regional Council" && P.Field<RadGridView>("DgvPls1Items").RowCount == 0)));
+			P.Ui(() => key(Keys.F12));   // with no item left selected
 		}
 	}
 

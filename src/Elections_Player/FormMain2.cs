@@ -451,7 +451,8 @@ namespace ElectionsPlayer
 					objInfo.ChoiceIndex = 0;
 					objInfo.Updated = false;
 				}
-				updatePlsGridItemDesc(nPlsTabNdx, m_adgvPlsItems[nPlsTabNdx].CurrentRow.Index);     // force desc update with choice index
+				if (m_adgvPlsItems[nPlsTabNdx].CurrentRow != null)
+					updatePlsGridItemDesc(nPlsTabNdx, m_adgvPlsItems[nPlsTabNdx].CurrentRow.Index);     // force desc update with choice index
 			}
 		}
 
