@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -135,6 +134,7 @@ namespace ElectionsPlayer.Tests
 				});
 			};
 
+			P.Ui(() => P.Form.ActiveControl = P.Field<RadTextBox>("TbxPls1Event"));   // the operator was working in a tab
 			Assert.False(setup(false));
 			Assert.Equal(new[] { "TbpgRundown1", "TbpgRundown2", "TbpgRundown3", "TbpgScenes", "TbpgTickers" }, pages());
 			Assert.True(setup(true));
@@ -185,8 +185,12 @@ namespace ElectionsPlayer.Tests
 		}
 
 		[Fact]
-		public void Help_OpensPagesChecksForUpdatesAndShowsOrClearsTheLog()
+		public void Help_OpensPagesAndTheLogWithTheSystemsOpenerChecksForUpdatesAndClearsTheLog()
 		{
+			string strOpened = Path.Combine(Path.GetTempPath(), "EPOpened" + Guid.NewGuid().ToString("N"));
+			File.WriteAllText(strOpened + ".sh", $"echo \"$1\" >> {strOpened}\n");
+			string strBrowser = Environment.GetEnvironmentVariable("BROWSER");
+			Environment.SetEnvironmentVariable("BROWSER", "sh " + strOpened + ".sh");   // what xdg-open hands a page or file to without a desktop
 			string strUpdates = Path.Combine(Utilities.BaseCommonAppPath(), "Updates.xml");
 			AssemblyName objProgram = typeof(FormMain).Assembly.GetName();
 			string strNewer = new Version(objProgram.Version.Major, objProgram.Version.Minor + 1, 0).ToString();
@@ -195,15 +199,19 @@ namespace ElectionsPlayer.Tests
 			{
 				click("MenuHelpCheckForUpdates");
 				Assert.Equal($"Version {strNewer} is available for {objProgram.Name}.\n\nDownload it now?", message("Check for Updates", DialogResult.Yes));
-				Assert.StartsWith("Check for Updates failed.\nReason: ", message("Check for Updates", DialogResult.OK));   // no browser here
-				click("MenuHelpNotes");
-				Assert.StartsWith("Show Release Notes failed.\nReason: ", message("Release Notes", DialogResult.OK));
+				foreach (string strMenu in new[] { "MenuHelpNotes", "MenuHelpOnline", "MenuHelpSupport", "MenuHelpContact", "MenuHelpShowLogs" })
+					click(strMenu);
+				string[] astrTargets = { "https://vendor.example/setup.exe", "https://vendor.example/notes", "https://wiki.vendor.example/help/player",
+					"https://vendor.example/support", "https://vendor.example/contact", ErrorLog.CurrentLogFile };
+				Assert.True(waitFor(() => astrTargets.All(lines(strOpened).Contains)), string.Join(", ", lines(strOpened)));
+				Assert.True(P.Ui(() => P.Form.Visible && !Application.OpenForms.OfType<Form>().Any(f => f != P.Form)));
 			}
-			finally { File.Delete(strUpdates); }
-			foreach (string strMenu in new[] { "MenuHelpOnline", "MenuHelpSupport", "MenuHelpContact" })
+			finally
 			{
-				Exception exc = Record.Exception(() => menu(strMenu));
-				Assert.True(exc == null || exc.GetBaseException() is Win32Exception, strMenu + ": " + exc);
+				File.Delete(strUpdates);
+				File.Delete(strOpened);
+				File.Delete(strOpened + ".sh");
+				Environment.SetEnvironmentVariable("BROWSER", strBrowser);
 			}
 
 			click("MenuHelpAbout");
@@ -211,8 +219,6 @@ namespace ElectionsPlayer.Tests
 
 			menu("MenuHelpClearLogs");
 			Assert.DoesNotContain(lines(ErrorLog.CurrentLogFile), l => l.Contains("Signed in to Flow"));
-			menu("MenuHelpShowLogs");
-			Assert.Contains(lines(ErrorLog.CurrentLogFile), l => l.Contains("ErrorLog: unable to open log"));
 		}
 
 		[Fact]

@@ -43,7 +43,7 @@ namespace BLSoft
 		public static void LogDebug(string strMsg) { write(ErrorLogType.Debug, strMsg); }
 		public static void ShowCurrentLogInDefaultEditor()
 		{
-			try { Process.Start(CurrentLogFile); }
+			try { Utilities.StartProcess(CurrentLogFile, false); }
 			catch (Exception exc) { LogError("ErrorLog: unable to open log. Reason: " + exc.Message); }
 		}
 		public static void ClearCurrentLog()

@@ -16,10 +16,12 @@ namespace BLSoft
 			return strPath;
 		}
 
-		/// <summary>Opens a document or web page with the program the system has for it</summary>
+		/// <summary>Opens a document or web page with the program the system has for it (xdg-open on Linux)</summary>
 		public static void StartProcess(string strTarget, bool bWait)
 		{
-			Process procStarted = Process.Start(strTarget);
+			Process procStarted = Environment.OSVersion.Platform == PlatformID.Unix
+				? Process.Start(new ProcessStartInfo("xdg-open", "\"" + strTarget + "\"") { UseShellExecute = false })
+				: Process.Start(strTarget);
 			if (bWait && procStarted != null)
 				procStarted.WaitForExit();
 		}

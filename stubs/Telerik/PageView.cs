@@ -52,6 +52,10 @@ namespace Telerik.WinControls.UI
 
 		public void Clear()
 		{
+			// Mono's TabControl throws when its pages go while one of their controls is the active one
+			IContainerControl ctnrOwner = m_pvOwner.GetContainerControl();
+			if (ctnrOwner != null && m_pvOwner.Contains(ctnrOwner.ActiveControl))
+				ctnrOwner.ActiveControl = m_pvOwner;
 			m_pvOwner.TabPages.Clear();
 		}
 	}
