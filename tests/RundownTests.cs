@@ -161,6 +161,15 @@ namespace ElectionsPlayer.Tests
 			click("BtnPls1Preview");
 			rendered("127.0.0.1:8001 OFFLINE Elections/RidingResults");
 
+			select(1, 2);
+			click("BtnPls1Take");
+			rendered("127.0.0.1:8000 ONLINE Elections/RidingResults");
+			select(1, 3);   // another scene on the same background: the item before and its background go first
+			click("BtnPls1Take");
+			foreach (string strLine in new[] { "OFFLINE Elections/RidingResults", "OFFLINE Elections/BackgroundBlue", "ONLINE Elections/BackgroundBlue", "ONLINE Elections/PartyStandings" })
+				rendered("127.0.0.1:8000 " + strLine);
+			waitFor(() => ctl<PictureBox>("PbxPls1OnAir").BackColor == Color.Red && ctl<RadLabelElement>("StatusLblMsgs").Text == "Output1 Take Rundown1 Board 'Elections/PartyStandings' succeeded", "LED on air");
+
 			select(1, 4);
 			click("BtnPls1Cue");
 			Assert.True(until(() => status(1, 4) == PlayStatus.Cued));

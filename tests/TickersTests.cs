@@ -202,6 +202,7 @@ namespace ElectionsPlayer.Tests
 			string[] astrTimes = Lines(2, "REFRESH Tickers/TimerClock").Select(l => Tag(l, "^timer.time")).ToArray();
 			Assert.True(string.CompareOrdinal(astrTimes[1], astrTimes[0]) < 0 && astrTimes[0].StartsWith("00:09:"), string.Join(" ", astrTimes));
 			Assert.True(Until(() => Led("Timer") == Color.Red));
+			Assert.True(Globals.LstCGMgrs[0].Engine.FindScenesUsingTag("TckTimer", "=ON").Single().IsOnline);   // each tick updates it on air
 
 			Click("BtnTckTimerPause");
 			Assert.Equal("Resume", Text("BtnTckTimerPause"));
@@ -213,7 +214,9 @@ namespace ElectionsPlayer.Tests
 			Click("BtnTckTimerPause");
 			Assert.StartsWith("00:09:5", Tag(Lines(nRefresh + 1, "REFRESH Tickers/TimerClock").Last(), "^timer.time"));
 
+			Assert.Empty(Lines(0, "OFFLINE Tickers/TimerClock"));
 			Clear("Timer", "TckTimer");
+			Assert.Single(Lines(1, "OFFLINE Tickers/TimerClock"));
 			Assert.Equal("Pause", Text("BtnTckTimerPause"));
 		}
 

@@ -154,7 +154,7 @@ namespace ElectionsPlayer
 		{
 			FreeSceneWithTag(strName, "");
 		}
-		/// <summary>Frees the scene's entry; a scene left without entries is unloaded (off air at once)</summary>
+		/// <summary>Frees the scene's entry; a scene left without entries is unloaded, but stays on air until taken offline</summary>
 		public bool FreeSceneWithTag(string strName, string strTag)
 		{
 			lock (m_objLock)
@@ -204,9 +204,11 @@ namespace ElectionsPlayer
 		{
 			return setOnline(objScene, false, "OFFLINE");
 		}
+		/// <summary>Refreshes the scene's values; an instance entered in place of an on-air one updates that scene on air</summary>
 		public bool RefreshScene(BLWebScene objScene)
 		{
-			return setOnline(objScene, objScene.IsOnline, "REFRESH");
+			lock (m_objLock)
+				return setOnline(objScene, objScene.IsOnline || replacedScenes(objScene).Any(), "REFRESH");
 		}
 		#endregion
 
@@ -278,8 +280,8 @@ namespace ElectionsPlayer
 			m_lstEntries.RemoveAll(prdEntry);
 			foreach (BLWebScene objScene in lstFreed.Select(e => e.Value).Distinct())
 			{
-				if (!m_lstEntries.Any(e => e.Value == objScene))
-					unloadScene(objScene);
+				if (!m_lstEntries.Any(e => e.Value == objScene) && !objScene.IsOnline)
+					m_lstScenes.Remove(objScene);
 			}
 			return lstFreed.Count > 0;
 		}
@@ -291,10 +293,27 @@ namespace ElectionsPlayer
 			m_lstScenes.Remove(objScene);
 		}
 
+		/// <summary>The other instances of the scene on air that no entry holds any more: the scene's instance put on air takes their place</summary>
+		private List<BLWebScene> replacedScenes(BLWebScene objScene)
+		{
+			return m_lstScenes.Where(s => s != objScene && s.IsOnline && isScene(s, objScene.Project + "/" + objScene.Name) && !m_lstEntries.Any(e => e.Value == s)).ToList();
+		}
+
 		private bool setOnline(BLWebScene objScene, bool bOnline, string strAction)
 		{
 			if (!IsValid)
 				return false;
+			lock (m_objLock)
+			{
+				if (bOnline)
+				{
+					foreach (BLWebScene objReplaced in replacedScenes(objScene))
+					{
+						objReplaced.SetOnline(false);
+						m_lstScenes.Remove(objReplaced);
+					}
+				}
+			}
 			objScene.SetOnline(bOnline);
 
 			StringBuilder sbLine = new StringBuilder();

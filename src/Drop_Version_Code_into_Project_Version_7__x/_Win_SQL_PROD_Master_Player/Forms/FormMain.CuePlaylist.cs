@@ -85,7 +85,8 @@ namespace ElectionsPlayer
 
         private void hideOutputItem(PlaylistItem objItem, OutputSceneType eScnType, bool bPreview, bool bQuiet=false)
         {
-        	Globals.XPrCmdEng.SendXPrCmd(XPrCmdType.HideOutputItem, objItem, eScnType, bPreview, bQuiet);
+        	// Done at once: the item shown next on the output must not be taken off by it
+        	cmdHideOutputItem(new XPrCmd(XPrCmdType.HideOutputItem, objItem, eScnType, bPreview, bQuiet).Args);
         }
 
         private string dbgGetBoardName(Board objBoard)
