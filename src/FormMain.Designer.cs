@@ -36,7 +36,10 @@ namespace ElectionsPlayer
                 if (nWidth > 0)
                 {
                     if (ctl is Label lblFixed)
+                    {
                         lblFixed.AutoSize = false;
+                        lblFixed.Height = TextRenderer.MeasureText("Ag", lblFixed.Font).Height;   // a line of its font: Mono draws nothing in a lower label
+                    }
                     ctl.Width = nWidth;
                 }
                 if (nHeight > 0)

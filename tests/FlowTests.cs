@@ -34,7 +34,7 @@ namespace ElectionsPlayer.Tests
 		}
 
 		[Fact]
-		public void GetPlaylistItems_ReadsTheDynamicPlaylistThroughFlow()
+		public void GetPlaylistItems_ReadsTheDynamicPlaylistAndAnItemsDynamicContestPlaylistThroughFlow()
 		{
 			m_objDb.GetDbSceneTypes();
 			m_objDb.GetDbResultsSortTypes();
@@ -58,6 +58,12 @@ namespace ElectionsPlayer.Tests
 			Assert.Equal("Okafor", objItem.choices.Single().lastname);
 			Assert.Equal("LIB", objItem.choices[0].partyCode);
 			Assert.Equal("Birch Harbour", objPls.items[1].contest.District.name);
+
+			Playlist objOpening = Globals.LstPlaylists.First(p => p.ID == 3);
+			m_objDb.GetPlaylistItems(objOpening);
+			ContestPlaylist objFlowContests = objOpening.items.Last().contestPlaylist;   // an item over a dynamic contest playlist
+			Assert.Equal(2001, objFlowContests.dynamicPlaylistId);
+			Assert.Equal(new[] { 3, 5, 1 }, objFlowContests.items.Select(i => i.contestID));
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ElectionsPlayer;
 using Xunit;
 
@@ -8,7 +9,7 @@ namespace ElectionsPlayer.Tests
 	public class RSSReaderTests
 	{
 		[Fact]
-		public void GetHeadlines_ReadsTitlesAndPlainDescriptionsOfALocalFeed()
+		public void GetHeadlines_ReadsTitlesWithPlainDescriptionsOrTitlesOnlyOfALocalFeed()
 		{
 			string strFeed = DatabaseFixture.DataFile("news.xml");
 
@@ -18,6 +19,10 @@ namespace ElectionsPlayer.Tests
 			Assert.Equal("Polls close across the province", lstNews[0].Title);
 			Assert.Equal("Counting has begun\\n\\nin all 5 ridings.", lstNews[0].News);
 			Assert.Equal("news-2", lstNews[1].StringID);
+
+			var lstTitles = RSSReader.GetHeadlines(strFeed, NewsRssContentType.Title);
+			Assert.Equal(new[] { "Polls close across the province", "Turnout tops 60 percent" }, lstTitles.Select(n => n.Title));
+			Assert.All(lstTitles, n => Assert.Empty(n.News));
 		}
 
 		[Fact]

@@ -116,7 +116,7 @@ namespace ElectionsPlayer.Tests
 		public void BinAndPlaylist_FillTheGridAndTheSelectedRowFillsTheInfoPanel()
 		{
 			var dgv = ctl<RadGridView>("DgvPls2Items");
-			open(2, "Pre-Show and Specials", "Opening Segment", 3);
+			open(2, "Pre-Show and Specials", "Opening Segment", 4);
 			waitFor(() => Convert.ToString(dgv.Rows[2].Cells["ColPls2Content"].Value).Contains("5 Parties"), "Opening Segment");
 			Assert.Equal("Other\nElections/FullScreenTitle", cell(2, 1, "Type"));
 			Assert.Equal("Num Captions: 2 - [1] 'Lakeland Votes 2026', [2] 'Live from the Legislature'", cell(2, 1, "Content"));

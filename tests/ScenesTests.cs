@@ -255,6 +255,18 @@ namespace ElectionsPlayer.Tests
 			Assert.Equal(new[] { "Walter Pike", "" }, new[] { tag(strLine, "^choice1.name"), tag(strLine, "^choice2.name") });
 			Assert.True(until(() => text("LblScnCandOthers") == "Next: Page 1 of 2"));
 			click("BtnScnClear");
+
+			ui(() => ctl<RadRadioButton>("RdoScnAllContests").IsChecked = true);   // for the area scene; hidden for party scenes, still checked
+			scene("Elections/SeatCount");
+			Assert.Equal("Next: Page 1 of 2", text("LblScnCandOthers"));
+			string[] astrPages = { "LIB", "GRN", "LIB" };
+			for (int nTake = 1; nTake <= astrPages.Length; nTake++)
+			{
+				click("BtnScnTake");
+				string strPage = "^choice1.party.code=" + astrPages[nTake - 1] + " |";
+				Assert.True(until(() => rendered("ONLINE").Where(l => l.Contains(PROGRAM + "ONLINE Elections/SeatCount")).ElementAtOrDefault(nTake - 1)?.Contains(strPage) == true), strPage);
+			}
+			click("BtnScnClear");
 		}
 	}
 }

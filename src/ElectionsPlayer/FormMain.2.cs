@@ -374,7 +374,7 @@ namespace ElectionsPlayer
                 showOutputItem(BtnScnTake, objScnItem, false, bInstantOff, false);
 
                 bool bAreaType = Board.IsTypeArea(objScnItem.scene);
-                bool bAutoUpdate = RdoScnAllContests.IsChecked;
+                bool bAutoUpdate = bAreaType && RdoScnAllContests.IsChecked;   // the radio is shown for area scenes only
 
                 if (bAreaType || Board.IsTypeParty(objScnItem.scene))
                 {

@@ -76,6 +76,9 @@ namespace ElectionsPlayer
 							BLSoft.ErrorLog.LogError(string.Format("RSS:GetHeadlines({0}) - Exception encountered while processing post '{1}'. Reason: ", stripCredentials(strURL), item.item.Name) + ex.Message);
 						}
 
+						if (eType == NewsRssContentType.Title)
+							strDescription = "";	//titles only
+
 						if (!bPostError)
 						{
 							if (strTitle.Length > 0 || strDescription.Length > 0)

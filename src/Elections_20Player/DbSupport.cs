@@ -513,7 +513,7 @@ namespace ElectionsPlayer
                         strWhere = String.Format("ID = {0}", nPlaylistID);
                     else
                         strWhere += String.Format(" AND (ID = {0})", nPlaylistID);
-                    m_dbCommand.CommandText = "SELECT name FROM elc_playlist WHERE " + strWhere;
+                    m_dbCommand.CommandText = "SELECT name, dynPlaylistId FROM elc_playlist WHERE " + strWhere;
                     using (MySqlDataReader dataReader = m_dbCommand.ExecuteReader())
                     {
                         if (dataReader.HasRows)
@@ -523,6 +523,7 @@ namespace ElectionsPlayer
                                 objPls = new ContestPlaylist();
                                 objPls.ID = nPlaylistID;
                                 objPls.name = (dataReader.IsDBNull(0) ? String.Empty : dataReader.GetString(0));
+                                objPls.dynamicPlaylistId = (dataReader.IsDBNull(1) ? 0 : dataReader.GetInt32(1));
                             }
                         }
 

@@ -192,7 +192,8 @@ INSERT INTO elc_elector_playlistitem (ID,playlistID,`order`,sceneID,bgSceneID,ev
 (9,2,3,1,NULL,1,3,NULL,1,0,0,5,6),(10,3,1,7,NULL,NULL,NULL,NULL,1,0,0,0,NULL),
 (11,3,2,8,7,NULL,NULL,NULL,1,2,0,0,NULL),(12,3,3,5,7,1,NULL,1,1,1,0,3,4),
 (13,4,1,18,19,3,21,NULL,1,1,0,3,1),(14,4,2,18,19,3,22,NULL,1,1,2,4,NULL),
-(15,1001,1,1,6,1,1,NULL,1,3,1,4,1),(16,1001,2,3,7,1,3,NULL,1,2,0,4,NULL);
+(15,1001,1,1,6,1,1,NULL,1,3,1,4,1),(16,1001,2,3,7,1,3,NULL,1,2,0,4,NULL),
+(17,3,4,4,7,1,NULL,2001,1,1,0,5,1);
 INSERT INTO elc_elector_playlistitem_caption (playlistItemID,Number,Caption) VALUES
 (1,1,'Ashford North'),(1,2,'Too close to call'),(1,3,'48 of 52 polls'),
 (2,1,'Birch Harbour'),(3,1,'Ashford South'),(3,2,'PC hold'),
@@ -202,7 +203,7 @@ INSERT INTO elc_elector_playlistitem_caption (playlistItemID,Number,Caption) VAL
 (11,1,'Lakeland Votes 2026'),(11,2,'Live from the Legislature'),(12,1,'Seat Count'),
 (13,1,'Council Chair'),(14,1,'Councillor At-Large'),(15,1,'Ashford North'),
 (15,2,'Live from Flow'),(15,3,''),(16,1,'Birch Harbour'),
-(16,2,'Flow update');
+(16,2,'Flow update'),(17,1,'Battlegrounds');
 INSERT INTO elc_elector_playlistitem_choice (playlistItemID,Number,choiceID) VALUES
 (1,1,1),(1,2,2),(5,1,14),(5,2,15),
 (14,1,53),(14,2,54),(15,1,1);
