@@ -38,7 +38,16 @@ namespace ElectionsPlayer.Tests
 			Globals.Rdn1ListName = "Main Results";
 			Globals.WritePreferences();
 
-			m_thrUI = new Thread(() => { Form = new FormMain(); Application.Run(Form); });
+			m_thrUI = new Thread(() =>
+			{
+				// Mono's WinForms posts every BackgroundWorker's progress and completion through one control, made on the first
+				// thread of the process that touches it: make it on this program's UI thread, whatever ran before in the process.
+				Control ctlInvoke = new Control();
+				ctlInvoke.CreateControl();
+				typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, ctlInvoke);
+				Form = new FormMain();
+				Application.Run(Form);
+			});
 			m_thrUI.SetApartmentState(ApartmentState.STA);
 			m_thrUI.Start();
 			for (int nWait = 0; nWait < 120 && !Ready; nWait++)

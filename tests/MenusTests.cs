@@ -23,14 +23,6 @@ namespace ElectionsPlayer.Tests
 		{
 			P = objProgram;
 			Assert.True(P.Ready, "start-up did not complete");
-			// Mono's WinForms posts the BackgroundWorkers' progress and completion through one control, made on the first UI thread
-			// of the process: when an earlier test's program has ended, they would never run. Post them on this program's UI thread.
-			P.Ui(() =>
-			{
-				Control ctlInvoke = new Control();
-				ctlInvoke.CreateControl();
-				typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, ctlInvoke);
-			});
 		}
 
 		protected void menu(string strMenu) { P.Ui(() => P.Field<RadMenuItem>(strMenu).PerformClick()); }
