@@ -1128,7 +1128,8 @@ namespace ElectionsPlayer {
                     }
                 }
 
-                BLCgSceneAutoData.SetHeadshot(tag, scene, strVal, playInfo.Candidates[iCandIdx], "BLCgSceneDistrict::FillHeadshot");
+                Candidate objHeadshotCand = (playInfo != null && playInfo.Candidates != null && iCandIdx <= playInfo.MaxChoiceIndex && playInfo.Candidates.Count > iCandIdx) ? playInfo.Candidates[iCandIdx] : null;
+                BLCgSceneAutoData.SetHeadshot(tag, scene, strVal, objHeadshotCand, "BLCgSceneDistrict::FillHeadshot");
 
             } catch (Exception e) {
                 ErrorLog.LogError("BLCgSceneDistrict::FillHeadshot: " + e.Message);
