@@ -42,7 +42,7 @@ namespace ElectionsPlayer.Tests
 			Globals.OutTypeLiveThumbnail = WebOutputType.None;
 			Sql("DELETE FROM elc_scene_tag WHERE sceneID=20; DELETE FROM elc_scene_caption WHERE sceneID=20; DELETE FROM elc_scene WHERE ID=20; " +
 				"DELETE FROM elc_elector_playlistitem_caption WHERE playlistItemID>20; DELETE FROM elc_elector_playlistitem WHERE ID>20; " +
-				"DELETE FROM elc_elector_playlist WHERE ID=6;");
+				"DELETE FROM elc_elector_playlist WHERE ID IN (6,7);");
 		}
 	}
 
@@ -230,6 +230,11 @@ namespace ElectionsPlayer.Tests
 			waitFor(() => dgv.RowCount == 4, "auto-updated list");
 			m_objProgram.Ui(() => { ctl<RadCheckBox>("ChkPls4AutoUpdList").Checked = false; ctl<RadSpinEditor>("UpdPls4AutoUpdList").Value = 5; });
 			RundownProgram.Sql("DELETE FROM elc_elector_playlistitem WHERE ID=24");
+
+			RundownProgram.Sql("INSERT INTO elc_elector_playlist (ID,name,binID,notes,dynPlaylistId) VALUES (7,'Late Races',1,'',NULL)");
+			click("BtnPls4UpdateList");
+			waitFor(() => ctl<RadDropDownList>("CboPls4ListID").Items.IndexOf("Late Races") >= 0, "new playlist listed");
+			Assert.Equal("Close Races", ui(() => ctl<RadDropDownList>("CboPls4ListID").SelectedItem?.Text));
 
 			string[] astrThumbs = new[] { 21, 22, 23 }.Select(n => Path.Combine(Globals.LiveThumbFolder, "Rundown4_" + n + ".jpg")).ToArray();
 			Array.ForEach(astrThumbs, File.Delete);

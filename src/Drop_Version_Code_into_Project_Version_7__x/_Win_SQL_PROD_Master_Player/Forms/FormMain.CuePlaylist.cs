@@ -655,6 +655,7 @@ namespace ElectionsPlayer
                             {
                                 if (String.Compare(lstRebuiltPlsList[nPlsNdx].name, playlistNameOrEmpty, true) == 0)
                                 {
+                                    cboPlaylist.SelectedIndex = nPlsNdx;
                                     break;
                                 }
                             }
@@ -669,6 +670,7 @@ namespace ElectionsPlayer
                             {
                                 if (plsOrDef.ID == lstRebuiltPlsList[nPlsNdx].ID)
                                 {
+                                    cboPlaylist.SelectedIndex = nPlsNdx;
                                     break;
                                 }
                             }
