@@ -1079,6 +1079,7 @@ namespace ElectionsPlayer
                 return lstDistricts;
 
             string strUrl = getWebURL("blade/electionplayer/arearesults/");
+            strUrl += "&idlist=" + string.Join(",", lstContests.Select(c => c.ID.ToString()));
 
             if (eOrder == ElectionSortOrder.ALPHA)
                 strUrl += "&ordertype=alpha";
@@ -1267,7 +1268,7 @@ namespace ElectionsPlayer
                 return lstContests;
             }
             
-            string strUrl = getWebURL("blade/electionplayer/contestsforevent1/") + $"&event={objEvent.ID}";
+            string strUrl = getWebURL("blade/electionplayer/contestsforevent1/") + $"&event={(objEvent != null ? objEvent.ID : 0)}";
 
             if (eOrder == ElectionSortOrder.ALPHA)
                 strUrl += "&ordertype=alpha";
@@ -1488,6 +1489,7 @@ namespace ElectionsPlayer
             Globals.LstSceneBoards.Clear();
             Globals.LstOtherBoards.Clear();
             Globals.LstPartyBoards.Clear();
+            Globals.LstDistrictBoards.Clear();
             Globals.LstSponsorBoards.Clear();
             Globals.LstBugBoards.Clear();
             Globals.LstTickerBoards.Clear();
@@ -1869,11 +1871,6 @@ namespace ElectionsPlayer
                     {
                         foreach (JObject jPlaylist in jPlaylists)
                         {
-                            PlaylistBin objBin = new PlaylistBin();
-                            objBin.ID = getIntFromString(jPlaylist["id"]);
-                            objBin.name = jPlaylist["name"].ToString();
-                            Globals.LstPlaylistBins.Add(objBin);
-
                             Playlist objPlaylist = new Playlist();
                             objPlaylist.ID = getIntFromString(jPlaylist["id"]);
                             objPlaylist.name = jPlaylist["name"].ToString();
