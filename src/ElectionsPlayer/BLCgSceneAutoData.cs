@@ -231,8 +231,8 @@ namespace ElectionsPlayer
                                 HttpWebRequest request = WebRequest.Create(strFile) as HttpWebRequest;
                                 request.Method = "HEAD";
                                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                                response.Close();
                                 bValid = (response.StatusCode == HttpStatusCode.OK);
+                                response.Close();
                             }
                             catch
                             {
@@ -845,7 +845,8 @@ namespace ElectionsPlayer
         {
             string strSceneKey = (strProject + "|" + strScene).ToLower();
             int n = -1;
-            Globals.DctPartyMaxTagNdxs.TryGetValue(strSceneKey, out n);
+            if (!Globals.DctPartyMaxTagNdxs.TryGetValue(strSceneKey, out n))
+                n = -1;
             return n;
         }
 
