@@ -1324,7 +1324,8 @@ namespace ElectionsPlayer
                             bPctNeeded = true;
                         if (!bTotalVotesNeeded && subClass.Equals("poptotalvotes"))
                             bTotalVotesNeeded = true;
-                        if (!bPctPrevNeeded && (subClass.StartsWith("polls") || subClass.StartsWith("popvotes")))
+                        if (!bPctPrevNeeded && (subClass.StartsWith("polls") || subClass.StartsWith("popvotes")
+                                || subClass.StartsWith("eevp") || subClass.StartsWith("eligiblevotes") || subClass.Equals("poptotalvotes")))
                             bPctPrevNeeded = true;
 
                         if (bPctPrevNeeded && bPctNeeded && bTotalVotesNeeded)
