@@ -349,6 +349,7 @@ namespace ElectionsPlayer
                     WebCG cgMgr = getCGMgr(objLastScnItem.scene.outputType, objLastScnItem.scene.isPreview, false);
                     if (cgMgr == null)
                     {
+                        BtnScnTake.Enabled = true;
                         return;
                     }
 
