@@ -279,7 +279,7 @@ namespace ElectionsPlayer
             (CboPls1RowHeight, CboPls2RowHeight, CboPls3RowHeight, CboPls4RowHeight) = four(rdn(newRowHeightList, "CboPls{0}RowHeight", apnlLists, 660, 6, 110, 0, (cbo, n) => cbo.SelectedIndexChanged += CboPlsRowHeight_SelectedIndexChanged));
             (ChkPls1AutoUpdList, ChkPls2AutoUpdList, ChkPls3AutoUpdList, ChkPls4AutoUpdList) = four(rdn(() => newCheck("Auto update every"), "ChkPls{0}AutoUpdList", apnlLists, 786, 5, 130, 24, (chk, n) => chk.CheckStateChanged += ChkPlsAutoUpdList_CheckStateChanged));
             (UpdPls1AutoUpdList, UpdPls2AutoUpdList, UpdPls3AutoUpdList, UpdPls4AutoUpdList) = four(rdn(newSpin, "UpdPls{0}AutoUpdList", apnlLists, 918, 6, 60, 0, (upd, n) => upd.ValueChanged += UpdPlsAutoUpdList_ValueChanged));
-            (radLabel97, radLabel71, radLabel45, radLabel1) = four(radLabels("secs", new[] { "97", "71", "45", "1" }, apnlLists, 982, 9));
+            (radLabel97, radLabel71, radLabel45, radLabel1) = four(radLabels("mins", new[] { "97", "71", "45", "1" }, apnlLists, 982, 9));
             (BtnPls1UpdateList, BtnPls2UpdateList, BtnPls3UpdateList, BtnPls4UpdateList) = four(rdn(() => newButton("Update List"), "BtnPls{0}UpdateList", apnlLists, 1024, 4, 100, 25, (btn, n) => btn.Click += BtnPlsUpdateList_Click));
             (LblPls1Output, LblPls2Output, LblPls3Output, LblPls4Output) = four(rdn(() => newLabel("Output"), "LblPls{0}Output", apnlLists, 1140, 9));
 

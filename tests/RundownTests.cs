@@ -227,6 +227,8 @@ namespace ElectionsPlayer.Tests
 
 			RundownProgram.Sql("INSERT INTO elc_elector_playlistitem (ID,playlistID,`order`,sceneID,output,captionCount,choiceCount,maxChoiceCount) VALUES (24,6,4,8,1,0,0,0)");
 			m_objProgram.Ui(() => { ctl<RadSpinEditor>("UpdPls4AutoUpdList").Value = 1; ctl<RadCheckBox>("ChkPls4AutoUpdList").Checked = true; });
+			Assert.Equal(60000, ui(() => ctl<System.Windows.Forms.Timer>("TmrPls4AutoUpdList").Interval));
+			m_objProgram.Ui(() => ctl<System.Windows.Forms.Timer>("TmrPls4AutoUpdList").Interval = 1000);
 			waitFor(() => dgv.RowCount == 4, "auto-updated list");
 			m_objProgram.Ui(() => { ctl<RadCheckBox>("ChkPls4AutoUpdList").Checked = false; ctl<RadSpinEditor>("UpdPls4AutoUpdList").Value = 5; });
 			RundownProgram.Sql("DELETE FROM elc_elector_playlistitem WHERE ID=24");

@@ -557,6 +557,10 @@ namespace ElectionsPlayer
 						updatePlsGridItemDesc( nPlsTabNdx, m_aobjPlsUpdGridPlaylist[nPlsTabNdx], pli, lstDbCmds );
 						lstDbCmds.Clear();
 					}
+					else
+					{
+						break;
+					}
 				}
 				else
 				{
@@ -788,7 +792,7 @@ namespace ElectionsPlayer
 				bool bDoAutoAdvance = true;
 
 				int nNewNdx = m_anPlsShowNdx[nPlsTabNdx];
-				int nEndOfListNdx = m_adgvPlsItems[nPlsTabNdx].CurrentRow.Index;
+				int nEndOfListNdx = ( m_adgvPlsItems[nPlsTabNdx].CurrentRow != null ) ? m_adgvPlsItems[nPlsTabNdx].CurrentRow.Index : -1;
 
 				if ( nEndOfListNdx != nNewNdx  ||  bQuickTimer )
 				{
@@ -931,7 +935,7 @@ namespace ElectionsPlayer
 			}
 
 			// - Update System.Windows.Forms.Timer for this playlist
-			m_atmrPlsAutoUpdList[nPlsTabNdx].Interval = ( int ) ( dbRefreshMins * 1000 );
+			m_atmrPlsAutoUpdList[nPlsTabNdx].Interval = ( int ) ( dbRefreshMins * 60000 );
 		}
 
 		/// <summary>
