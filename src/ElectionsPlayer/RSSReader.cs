@@ -27,7 +27,8 @@ namespace ElectionsPlayer
 					res.Credentials = new NetworkCredential(userid, password);
 					XmlReaderSettings settings = new XmlReaderSettings();
 					settings.XmlResolver = res;
-					doc = XDocument.Load(XmlReader.Create(strURL, settings));
+					using (XmlReader reader = XmlReader.Create(strURL, settings))
+						doc = XDocument.Load(reader);
 				}
 				else
 					doc = XDocument.Load(strURL);
