@@ -451,14 +451,26 @@ namespace ElectionsPlayer
 			FormPrefs fm = new FormPrefs();
 			fm.Init = m_bIniting;
 			if (fm.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+			{
+				if (!m_bIniting)
+					enableLiveThumbnailTimer(bEnableLiveThumb);
 				return;
+			}
 
 			if (m_bIniting || Globals.DbInstMgr == null)
+			{
+				if (!m_bIniting)
+					enableLiveThumbnailTimer(Globals.EnableLiveThumbnails && Globals.OutTypeLiveThumbnail != WebOutputType.None);
 				return;
+			}
 
 			DbPoolInst con = Globals.DbInstMgr.GetDbInst(true, "MenuFilePrefs_Click");
 			if (con == null || !con.Db.Inited)
+			{
+				Globals.DbInstMgr.FreeDbInst(con);
+				enableLiveThumbnailTimer(Globals.EnableLiveThumbnails && Globals.OutTypeLiveThumbnail != WebOutputType.None);
 				return;
+			}
 
 			bool bDBOutputReset = false;
 
