@@ -719,6 +719,7 @@ namespace ElectionsPlayer
             {
                 string strQuery = @"SELECT c.ID, c.eventID, c.officeID, c.areaID, c.datafeedID, c.datafeedChar, c.pollsTotal, c.pollsReported, c.positions, c.votes,
 					c.votesPrevious, c.votesPercent, c.votesPercentPrevious, c.eligibleVotes";
+                string strHaving = "";
                 string strWhere = getHubSql(Globals.HubSelected, "e");
                 if (!String.IsNullOrEmpty(strExtraCond))
                     strWhere += " AND " + strExtraCond;
@@ -730,14 +731,13 @@ namespace ElectionsPlayer
                 }
                 if (bSkipZeroVoteContests)
                 {
-                    strQuery += @", (SELECT SUM(ch.votes) FROM elc_choice ch WHERE (ch.contestID = c.ID)) as votes";
-                    if (!String.IsNullOrEmpty(strWhere))
-                        strWhere += " AND ";
-                    strWhere += "HAVING (votes > 0)";
+                    strQuery += @", (SELECT SUM(ch.votes) FROM elc_choice ch WHERE (ch.contestID = c.ID)) as choiceVotes";
+                    strHaving = " HAVING (choiceVotes > 0)";
                 }
                 strQuery += " FROM elc_contest c LEFT JOIN elc_event e ON e.ID = c.eventID";
                 if (!String.IsNullOrEmpty(strWhere))
                     strQuery += " WHERE " + strWhere;
+                strQuery += strHaving;
                 strQuery += " ORDER BY c.ID ASC";
 
                 using (MySqlCommand cmdContests = new MySqlCommand(strQuery, m_dbConn))
@@ -1251,7 +1251,7 @@ namespace ElectionsPlayer
                 try
                 {
                     string strQuery = @"SELECT a.ID as areaID, a.name as areaName, a.nameShort as areaNameShort, c.pollsReported, c.pollsTotal, c.datafeedID, c.datafeedChar, 
-                                        c.ID as contestID, p.ID as partyID, p.name as partyName, p.nameShort as partyNameShort, p.altName as partyAltName, ch.votes 
+                                        c.ID as contestID, p.ID as partyID, p.name as partyName, p.nameShort as partyNameShort, p.altName as partyAltName, ch.elected, ch.votes 
                                         FROM elc_area a, elc_contest c, elc_choice ch, elc_candidate cnd, elc_party p 
                                         WHERE (c.areaID = a.ID) AND (ch.contestID = c.ID) AND (ch.candidateID = cnd.ID) AND (cnd.partyID = p.ID)";
                     strQuery += @" AND (c.ID IN (SELECT c.ID FROM elc_contest c, elc_choice ch 
@@ -1746,7 +1746,7 @@ namespace ElectionsPlayer
                     String strQuery = @"SELECT cnd.lastName, cnd.firstName, ch.votes, ch.votesPrevious, ch.votes2, ch.votes2Previous, ch.votesPercent, ch.votesPercentPrevious, ch.elected, ch.incumbent, p.nameShort, p.ID as partyID, cnd.notes, cnd.ID, cnd.headshotMediaID, c.areaID, c.eventID";
                     if (m_bUseIgnoreChoice)
                         strQuery += ", ch.`ignore`";
-                    strQuery += " FROM elc_candidate cnd, elc_event e, elc_contest c, elc_choice ch, elc_party p";
+                    strQuery += " FROM elc_candidate cnd" + (strDate.Length > 0 ? ", elc_event e" : "") + ", elc_contest c, elc_choice ch, elc_party p";
                     strQuery += " WHERE " + strExtraCond + " ORDER BY ch.votes DESC, p.main DESC, p.`order` ASC, cnd.lastname ASC";
                     bool bVotesForSomeone = false;
                     int nIncumbent = -1;
