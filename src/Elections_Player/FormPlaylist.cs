@@ -193,8 +193,8 @@ namespace ElectionsPlayer
             bool bOK = false;
             if (!bPreview)
             {
-                var objPlsItemGrp = dgvPlsItems.CurrentRow.Tag as PlaylistItemGroup;
-                if (objPlsItemGrp.CueOnlyItem != null && !objPlsItemGrp.CueOnlyItem.scene.cancel)
+                var objPlsItemGrp = nSceneNdx < dgvPlsItems.RowCount ? dgvPlsItems.Rows[nSceneNdx].Tag as PlaylistItemGroup : null;
+                if (objPlsItemGrp != null && objPlsItemGrp.CueOnlyItem != null && !objPlsItemGrp.CueOnlyItem.scene.cancel)
                 {
                     var objCueOnlyItem = objPlsItemGrp.CueOnlyItem;
                     objPlsItemGrp.CueOnlyItem = null;
