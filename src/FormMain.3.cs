@@ -790,90 +790,97 @@ public partial class FormMain : RadForm
 				int nRowHeight = m_anPlsRowHeights[nPlsTabNdx];
 
 				dgvPlsItems.TableElement.BeginUpdate();
-				if (!bForceUpdate)
-					dgvPlsItems.Rows.Clear();
-				else if (dgvPlsItems.TableElement.VisualRows.Count > 1)
+				try
 				{
-					int nTopRowNdx = 0;
-					foreach (var row in dgvPlsItems.TableElement.VisualRows)
+					if (!bForceUpdate)
+						dgvPlsItems.Rows.Clear();
+					else if (dgvPlsItems.TableElement.VisualRows.Count > 1)
 					{
-						if (row.RowInfo is GridViewDataRowInfo || row.RowInfo is GridViewGroupRowInfo)
+						int nTopRowNdx = 0;
+						foreach (var row in dgvPlsItems.TableElement.VisualRows)
 						{
-							nTopRowNdx = row.RowInfo.Index;
-							break;
-						}
-					}
-
-					nTopScrollRowNdx = nTopRowNdx + m_anPlsExtraTopRows[nPlsTabNdx];
-				}
-
-				for (int nNdx = 0; nNdx < objPls.items.Count; ++nNdx)
-					lstPlsItemsNewStats.Add(PlayStatus.None);
-
-				int nPlsItemsNdx = 0;
-				foreach (PlaylistItem objItem in objPls.items)
-				{
-					PlaylistItem objCurItem = null;
-
-					if (bPlsSame)
-					{
-						if (lstPlsItems.Count > nPlsItemsNdx)
-						{
-							int nItemNdx = lstPlsItems.FindIndex(oi => (oi.ID == objItem.ID));
-							if (nItemNdx >= 0)
+							if (row.RowInfo is GridViewDataRowInfo || row.RowInfo is GridViewGroupRowInfo)
 							{
-								objCurItem = lstPlsItems[nItemNdx];
-								lstPlsItemsNewStats[nPlsItemsNdx] = lstPlsItemsStats[nItemNdx];
-
-								if (objCurItem != null && objCurItem.scene.ID == objItem.scene.ID &&
-									objCurItem.contestID == objItem.contestID)
-								{
-									objItem.scene = objCurItem.scene;
-									objItem.output = objCurItem.output;
-
-									if (objItem.choices.Count == 0 && objCurItem.choices.Count > 0)
-										objItem.choices.AddRange(objCurItem.choices);
-
-									if (objItem.captions.Count == 0 && objCurItem.captions.Count > 0)
-										objItem.captions.AddRange(objCurItem.captions);
-								}
+								nTopRowNdx = row.RowInfo.Index;
+								break;
 							}
 						}
 
-						++nPlsItemsNdx;
+						nTopScrollRowNdx = nTopRowNdx + m_anPlsExtraTopRows[nPlsTabNdx];
 					}
 
-					objItem.scene.Tag = objItem.ID;
+					for (int nNdx = 0; nNdx < objPls.items.Count; ++nNdx)
+						lstPlsItemsNewStats.Add(PlayStatus.None);
 
-					GridViewRowInfo dgvrow = dgvRowFromBoardData(nPlsTabNdx, nRowNdx, objItem, nRowHeight, dgvPlsItems);
-					if (dgvrow != null)
+					int nPlsItemsNdx = 0;
+					foreach (PlaylistItem objItem in objPls.items)
 					{
-						if (bForceUpdate)
-							updatePlsGridRowWithDgvRow(dgvPlsItems, nRowNdx, dgvrow, nPlsTabNdx);
-						else
-							dgvPlsItems.Rows.Add(dgvrow);
+						PlaylistItem objCurItem = null;
 
-						if (objCurPlsItem != null && objItem.ID == objCurPlsItem.ID)
+						if (bPlsSame)
 						{
-							nSelRowNdx = nRowNdx;
-							if (objItem.IsSameAs(objCurPlsItem))
-								bUpdSel = false;
+							if (lstPlsItems.Count > nPlsItemsNdx)
+							{
+								int nItemNdx = lstPlsItems.FindIndex(oi => (oi.ID == objItem.ID));
+								if (nItemNdx >= 0)
+								{
+									objCurItem = lstPlsItems[nItemNdx];
+									lstPlsItemsNewStats[nPlsItemsNdx] = lstPlsItemsStats[nItemNdx];
+
+									if (objCurItem != null && objCurItem.scene != null && objItem.scene != null && objCurItem.scene.ID == objItem.scene.ID &&
+										objCurItem.contestID == objItem.contestID)
+									{
+										objItem.scene = objCurItem.scene;
+										objItem.output = objCurItem.output;
+
+										if (objItem.choices.Count == 0 && objCurItem.choices.Count > 0)
+											objItem.choices.AddRange(objCurItem.choices);
+
+										if (objItem.captions.Count == 0 && objCurItem.captions.Count > 0)
+											objItem.captions.AddRange(objCurItem.captions);
+									}
+								}
+							}
+
+							++nPlsItemsNdx;
+						}
+
+						if (objItem.scene != null)
+							objItem.scene.Tag = objItem.ID;
+
+						GridViewRowInfo dgvrow = dgvRowFromBoardData(nPlsTabNdx, nRowNdx, objItem, nRowHeight, dgvPlsItems);
+						if (dgvrow != null)
+						{
+							if (bForceUpdate)
+								updatePlsGridRowWithDgvRow(dgvPlsItems, nRowNdx, dgvrow, nPlsTabNdx);
+							else
+								dgvPlsItems.Rows.Add(dgvrow);
+
+							if (objCurPlsItem != null && objItem.ID == objCurPlsItem.ID)
+							{
+								nSelRowNdx = nRowNdx;
+								if (objItem.IsSameAs(objCurPlsItem))
+									bUpdSel = false;
+							}
+						}
+
+						++nRowNdx;
+					}
+
+					if (bPlsSame & bPlsIsLive)
+					{
+						for (int nNdx = 0; nNdx < lstPlsItemsNewStats.Count; ++nNdx)
+						{
+							if (lstPlsItemsNewStats[nNdx] != PlayStatus.None)
+								setPlsItemState(nPlsTabNdx, nNdx, lstPlsItemsNewStats[nNdx]);
 						}
 					}
 
-					++nRowNdx;
 				}
-
-				if (bPlsSame & bPlsIsLive)
+				finally
 				{
-					for (int nNdx = 0; nNdx < lstPlsItemsNewStats.Count; ++nNdx)
-					{
-						if (lstPlsItemsNewStats[nNdx] != PlayStatus.None)
-							setPlsItemState(nPlsTabNdx, nNdx, lstPlsItemsNewStats[nNdx]);
-					}
+					dgvPlsItems.TableElement.EndUpdate();
 				}
-
-				dgvPlsItems.TableElement.EndUpdate();
 
 				if (nSelRowNdx >= 0 && nSelRowNdx < dgvPlsItems.Rows.Count)
 					selectGridRowIndex(dgvPlsItems, nSelRowNdx);
