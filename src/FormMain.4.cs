@@ -604,7 +604,7 @@ namespace ElectionsPlayer
 							// Ignore the command...
 
 							ErrorLog.Log( "IPCmd '" + strCmd + "' is ignored as the Rundown is in auto-play mode." );
-							return false;
+							continue;
 						}
 
 						if ( bClearFlag )

@@ -295,6 +295,21 @@ namespace ElectionsPlayer.Tests
 		}
 
 		[Fact]
+		public void IPCommandBatch_SkipsOnlyTheCommandForARundownInAutoPlay()
+		{
+			MethodInfo miProcess = typeof(FormMain).GetMethod("processIPCmds", BindingFlags.NonPublic | BindingFlags.Instance);
+			bool[] abSelfChange = P.Field<bool[]>("m_abPlsSelfChange");
+			Action<bool> autoPlay2 = bOn => P.Ui(() => { abSelfChange[1] = true; P.Field<RadToggleButton>("BtnPls2PlayList").IsChecked = bOn; abSelfChange[1] = false; });
+			autoPlay2(true);
+			try
+			{
+				Assert.True(P.Ui(() => (bool)miProcess.Invoke(P.Form, new object[] { "<1:set 1>;<2:1>;<1:set 3>" })));
+				Assert.Equal(2, P.Ui(() => P.Field<RadGridView>("DgvPls1Items").CurrentRow.Index));
+			}
+			finally { autoPlay2(false); }
+		}
+
+		[Fact]
 		public void AgentStatus_HeartBeatAtStartAndOnItsTimer()
 		{
 			Assert.Equal("Online", agentStatus());
