@@ -119,7 +119,7 @@ namespace ElectionsPlayer
             Timer[] newTimers(int nInterval, EventHandler evtTick)
                 => new[] { newTimer(nInterval, evtTick), newTimer(nInterval, evtTick), newTimer(nInterval, evtTick), newTimer(nInterval, evtTick) };
 
-            RadMenuItem newMenu(string strName, string strText, EventHandler evtClick, params ToolStripItem[] aitmSub)
+            RadMenuItem newMenu(string strName, string strText, EventHandler evtClick, params Telerik.WinControls.RadItem[] aitmSub)
             {
                 RadMenuItem mnu = new RadMenuItem { Name = strName, Text = strText };
                 if (evtClick != null)
@@ -160,7 +160,7 @@ namespace ElectionsPlayer
             commandBarSeparator4 = newStatusSep("commandBarSeparator4");
             StatusLblBuild = newStatus("StatusLblBuild", "Format:");
             StatusMain = place(new RadStatusStrip { ImageList = ImgLstButtons }, "StatusMain", this, 0, 0);
-            StatusMain.Items.AddRange(new ToolStripItem[] { StatusLblClock, commandBarSeparator1, StatusLblDate, commandBarSeparator5, StatusLblHub, commandBarSeparator2, StatusLblEvent, commandBarSeparator3, StatusLblMsgs, StatusSepIPCmdServer, StatusIPCmdServer, commandBarSeparator4, StatusLblBuild });
+            StatusMain.Items.AddRange(new Telerik.WinControls.RadItem[] { StatusLblClock, commandBarSeparator1, StatusLblDate, commandBarSeparator5, StatusLblHub, commandBarSeparator2, StatusLblEvent, commandBarSeparator3, StatusLblMsgs, StatusSepIPCmdServer, StatusIPCmdServer, commandBarSeparator4, StatusLblBuild });
 
             MenuFilePrefs = newMenu("MenuFilePrefs", "&Preferences...", MenuFilePrefs_Click);
             MenuFileElections = newMenu("MenuFileElections", "&Elections...", MenuFileElections_Click);
@@ -203,7 +203,7 @@ namespace ElectionsPlayer
             MenuHelp = newMenu("MenuHelp", "&Help", null, MenuHelpOnline, MenuHelpNotes, MenuHelpCheckForUpdates, radMenuSeparatorItem6, MenuHelpSupport, MenuHelpContact, radMenuSeparatorItem4, MenuHelpShowLogs, MenuHelpClearLogs, radMenuSeparatorItem5, MenuHelpAbout);
 
             MenuMain = place(new RadMenu(), "MenuMain", this, 0, 0);
-            MenuMain.Items.AddRange(new ToolStripItem[] { MenuFile, MenuWeb, MenuHeadshots, MenuHelp });
+            MenuMain.Items.AddRange(new Telerik.WinControls.RadItem[] { MenuFile, MenuWeb, MenuHeadshots, MenuHelp });
             #endregion
 
             #region Rundown tabs 1-4

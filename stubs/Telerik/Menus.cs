@@ -3,13 +3,30 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 
+namespace Telerik.WinControls
+{
+	/// <summary>An element that a menu or a status strip holds: a menu item, a separator or a label</summary>
+	public interface RadItem
+	{
+	}
+}
+
 namespace Telerik.WinControls.UI
 {
+	public static class RadItemExtensions
+	{
+		public static void AddRange(this ToolStripItemCollection lstItems, params RadItem[] aitmItems)
+		{
+			foreach (RadItem objItem in aitmItems)
+				lstItems.Add((ToolStripItem)objItem);
+		}
+	}
+
 	public class RadMenu : MenuStrip
 	{
 	}
 
-	public class RadMenuItem : ToolStripMenuItem
+	public class RadMenuItem : ToolStripMenuItem, RadItem
 	{
 		private ElementVisibility m_eVisibility = ElementVisibility.Visible;
 
@@ -39,7 +56,7 @@ namespace Telerik.WinControls.UI
 		public new event CancelEventHandler DropDownOpening;
 	}
 
-	public class RadMenuSeparatorItem : ToolStripSeparator
+	public class RadMenuSeparatorItem : ToolStripSeparator, RadItem
 	{
 	}
 
@@ -51,7 +68,7 @@ namespace Telerik.WinControls.UI
 		}
 	}
 
-	public class RadLabelElement : ToolStripStatusLabel
+	public class RadLabelElement : ToolStripStatusLabel, RadItem
 	{
 		private ElementVisibility m_eVisibility = ElementVisibility.Visible;
 
@@ -66,7 +83,7 @@ namespace Telerik.WinControls.UI
 		}
 	}
 
-	public class CommandBarSeparator : ToolStripSeparator
+	public class CommandBarSeparator : ToolStripSeparator, RadItem
 	{
 		private ElementVisibility m_eVisibility = ElementVisibility.Visible;
 
