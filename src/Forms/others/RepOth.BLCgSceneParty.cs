@@ -436,7 +436,7 @@ namespace ElectionsPlayer
         for (int i=0; i<lstTotalPrev.Count; ++i)
         {
           double dbPrevPct = 0;
-          int nOtherPrev = objOther.votesPrev[i];
+          int nOtherPrev = i < objOther.votesPrev.Count ? objOther.votesPrev[i] : 0;
           if (lstTotalPrev[i] > 0)
             dbPrevPct = nOtherPrev >= lstTotalPrev[i] ? 1.0 : (double) nOtherPrev / (double) lstTotalPrev[i];
           lstPctPrev.Add(dbPrevPct);
@@ -494,7 +494,7 @@ namespace ElectionsPlayer
 
         //Output the value to the scene...
         if (objPartyInfo != null && objPartyInfo.Contest != null && objPartyInfo.Contest.Event != null)
-          sValue = objPartyInfo.Contest.Event.date;
+          sValue = objPartyInfo.Contest.Event.date.Substring(0, 4);
         SetTagText(objScene, objTag, sValue);
       }
       catch (Exception ex)
