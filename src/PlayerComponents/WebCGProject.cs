@@ -21,7 +21,7 @@ namespace ElectionsPlayer
 
         public void Close()
         {
-            dispose(false);
+            Dispose();
         }
 
 		  public void Dispose()
