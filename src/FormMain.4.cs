@@ -416,7 +416,7 @@ namespace ElectionsPlayer
 					m_ipCmdClient.ReceivedRaw += new EventHandler( ipCmdClient_ReceivedRaw );
 					m_ipCmdClient.Disconnected += new EventHandler( ipCmdClient_Disconnected );
 
-					setIPCmdSvrStatus( 5 );
+					setIPCmdSvrStatus( IPSTATUS_CONNECTED );
 
 					if ( Globals.VerboseLog )
 						ErrorLog.Log( "IP Commands successfully enabled." );
@@ -424,7 +424,7 @@ namespace ElectionsPlayer
 				catch ( Exception ex )
 				{
 					ErrorLog.LogError( "Enabling IP Commands failed. Reason: " + ex.Message );
-					setIPCmdSvrStatus( 4 );
+					setIPCmdSvrStatus( IPSTATUS_DISCONNECTED );
 					TmrIPCmdConnect.Start();
 				}
 			}
@@ -462,7 +462,7 @@ namespace ElectionsPlayer
 				StatusIPCmdServer.Visibility = ElementVisibility.Collapsed;
 			}
 
-			setIPCmdSvrStatus( 4 );
+			setIPCmdSvrStatus( IPSTATUS_DISCONNECTED );
 		}
 
 		private int getIPCmdNumValue( string strValue )
@@ -824,9 +824,9 @@ namespace ElectionsPlayer
 					ErrorLog.Log( "IP Cmd: '" + strReceived + "'" );
 
 				if ( processIPCmds( strReceived ) )
-					setIPCmdSvrStatus( 6 );
+					setIPCmdSvrStatus( IPSTATUS_CMD_OK );
 				else
-					setIPCmdSvrStatus( 7 );
+					setIPCmdSvrStatus( IPSTATUS_CMD_ERROR );
 
 				statusIPCmdMsg( strReceived );
 				startIPCmdClearStatusTimer();
@@ -838,7 +838,7 @@ namespace ElectionsPlayer
 			if ( Globals.EnableIPCmds )
 			{
 				ErrorLog.LogWarning( "IPCmd Server disconnected." );
-				setIPCmdSvrStatus( 4 );
+				setIPCmdSvrStatus( IPSTATUS_DISCONNECTED );
 				startIPCmdTimer();
 			}
 		}
@@ -902,7 +902,7 @@ namespace ElectionsPlayer
 			TmrIPCmdClearStatus.Stop();
 			statusIPCmdMsg( "" ); // Clear IPCmd output status message...
 			bool bConnected = ( m_ipCmdClient != null ) ? m_ipCmdClient.IsConnected : false;
-			setIPCmdSvrStatus( bConnected ? 5 : 4 );
+			setIPCmdSvrStatus( bConnected ? IPSTATUS_CONNECTED : IPSTATUS_DISCONNECTED );
 		}
 
 		private void BgwrkrIPCmd_DoWork(object sender, DoWorkEventArgs e)
@@ -977,12 +977,12 @@ namespace ElectionsPlayer
 			switch ( e.ProgressPercentage )
 			{
 				case 0:
-					setIPCmdSvrStatus( 4 ); // disconnected...
+					setIPCmdSvrStatus( IPSTATUS_DISCONNECTED ); // disconnected...
 					TmrIPCmdConnect.Start();
 					break;
 
 				case 1:
-					setIPCmdSvrStatus( 5 ); // connected...
+					setIPCmdSvrStatus( IPSTATUS_CONNECTED ); // connected...
 					TmrIPCmdConnect.Stop();
 					break;
 			}

@@ -448,10 +448,10 @@ namespace ElectionsPlayer
 			string strToolTip = "";
 			switch (nStatus)
 			{
-				case 5:		strToolTip = "Connected";				break;
-				case 4:		strToolTip = "Not Connected";			break;
-				case 6:		strToolTip = "IP Command successful";	break;
-				case 7:		strToolTip = "IP Command is invalid";	break;
+				case IPSTATUS_CONNECTED:		strToolTip = "Connected";				break;
+				case IPSTATUS_DISCONNECTED:		strToolTip = "Not Connected";			break;
+				case IPSTATUS_CMD_OK:		strToolTip = "IP Command successful";	break;
+				case IPSTATUS_CMD_ERROR:		strToolTip = "IP Command is invalid";	break;
 			}
 			StatusIPCmdServer.ToolTipText = strToolTip;
 			StatusMain.Refresh();
