@@ -1128,7 +1128,7 @@ namespace ElectionsPlayer {
                     }
                 }
 
-                Candidate objHeadshotCand = (playInfo != null && playInfo.Candidates != null && iCandIdx <= playInfo.MaxChoiceIndex && playInfo.Candidates.Count > iCandIdx) ? playInfo.Candidates[iCandIdx] : null;
+                Candidate objHeadshotCand = (playInfo != null && playInfo.Candidates != null && iCandIdx < playInfo.Candidates.Count) ? playInfo.Candidates[iCandIdx] : null;
                 BLCgSceneAutoData.SetHeadshot(tag, scene, strVal, objHeadshotCand, "BLCgSceneDistrict::FillHeadshot");
 
             } catch (Exception e) {
