@@ -36,8 +36,8 @@ namespace ElectionsPlayer
         // the Flow connection is re-established.
         public bool ValidateFlowUser(string strFlowUrl, string strUserId, string strPassword, string strApiKey, ref string strErrMsg)
         {
-            string strUrl = getWebURL("blade/flowinfo/loginuser", strFlowUrl, strApiKey) +
-                    "&a=" + Uri.EscapeDataString(Application.ProductName ?? "") +
+            string strUrl = getWebURL("blade/flowinfo/loginuser", strFlowUrl, strApiKey);
+            string strPostData = "a=" + Uri.EscapeDataString(Application.ProductName ?? "") +
                     "&u=" + Uri.EscapeDataString(strUserId ?? "") +
                     "&p=" + Uri.EscapeDataString(strPassword ?? "");
 
@@ -48,7 +48,7 @@ namespace ElectionsPlayer
             try
             {
                 // Get the response for this EPlayer client
-                JObject jResponse = getWebResponseJObject(strUrl, "DbBlade::ValidateFlowUser", ref strErrMsg);
+                JObject jResponse = getWebResponseJObject(strUrl, "DbBlade::ValidateFlowUser", ref strErrMsg, strPostData);
                 if (jResponse != null)
                 {
                     bOk = getBoolFromString(jResponse["loginuser"]);
@@ -2378,11 +2378,19 @@ namespace ElectionsPlayer
             return strUrl;
         }
 
-        JObject getWebResponseJObject(string strUrl, string strAction, ref string strErrMsg)
+        JObject getWebResponseJObject(string strUrl, string strAction, ref string strErrMsg, string strPostData = null)
         {
             JObject jResponse = null;
 
             var req = WebRequest.Create(strUrl) as HttpWebRequest;
+            if (strPostData != null)
+            {
+                // Post the form (such as a password) in the body, so that it stays out of the URL
+                req.Method = "POST";
+                req.ContentType = "application/x-www-form-urlencoded";
+                using (StreamWriter sw = new StreamWriter(req.GetRequestStream()))
+                    sw.Write(strPostData);
+            }
             string strResponse = getWebResponse(req);
 
             if (!String.IsNullOrEmpty(strResponse))

@@ -27,6 +27,7 @@ namespace ElectionsPlayer.Tests
 		{
 			string strErr;
 			Assert.True(Globals.ValidateFlowCredentials(out strErr), strErr);
+			Assert.True(m_objFlow.Served("POST /blade/flowinfo/loginuser"), "the password is posted, not put in the URL");
 
 			Globals.FlowPassword = "wrong";
 			Assert.False(Globals.ValidateFlowCredentials(out strErr));

@@ -3,10 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -80,7 +82,10 @@ namespace FlowServer
 		static void answer(HttpListenerContext objCtx, Endpoints objEndpoints, string strApiKey)
 		{
 			string strPath = objCtx.Request.Url.AbsolutePath.Trim('/');
-			NameValueCollection nvcQuery = objCtx.Request.QueryString;
+			NameValueCollection nvcQuery = new NameValueCollection(objCtx.Request.QueryString);
+			if (objCtx.Request.HasEntityBody) // a posted form (the sign-in) counts as more arguments
+				using (var sr = new StreamReader(objCtx.Request.InputStream, Encoding.UTF8))
+					nvcQuery.Add(HttpUtility.ParseQueryString(sr.ReadToEnd()));
 			JObject jResponse;
 			try
 			{
